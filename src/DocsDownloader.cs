@@ -1,0 +1,39 @@
+using UnityEngine;
+using System.Collections;
+
+
+public class DocsDownloader : MonoBehaviour {
+	string url;
+	string text;
+	bool loadDone;
+
+	public string Text {
+		get {
+			if (loadDone) {
+				return text;
+			} else {
+				return null;
+			}
+		}
+	}
+
+    IEnumerator LoadData() {
+        WWW www = new WWW(url);
+        yield return www;
+        this.text = www.text;
+        Debug.Log(text);
+        this.loadDone = true;
+    }
+
+	public void LoadDocs(string fileId, string sheetId)
+	{
+		string url = "https://docs.google.com/spreadsheets/d/" + fileId + "/export?format=csv&id=" + fileId + "&gid=" + sheetId;
+		this.LoadDocs (url);
+	}
+
+	public void LoadDocs(string url)
+	{
+		this.url = url;
+        StartCoroutine(LoadData());
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PauseObject {
+    bool paused = true;
+    public void Unpause()
+    {
+        paused = false;
+    }
+}
