@@ -1153,7 +1153,7 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 		else
 		{
 			GameObject gameObject = this.Make_Popup(this.m_PopupRanking, false);
-			gameObject.GetComponent<ScriptPopupMultiRanking>().Init(true);
+			gameObject.GetComponent<ScriptPopupRanking>().Init("주간 랭킹", "score_week");
 		}
 	}
 

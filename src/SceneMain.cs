@@ -479,7 +479,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
         ScriptNet _sender = new ScriptNet();
         Net_ST.I.Call_SocialLogin(_sender, _s_type, _s_id, string.Empty, _apkType);
         yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sender, _result));
-        if (_result.IsError != Net_Result.FAIL_TYPE.NONE)
+        if (_result.IsError != MSG_TYPE.NONE)
         {
             if (_result.m_netType == MSG_TYPE.SERVER_MSG_NOT_FOUND_ID)
             {
@@ -580,13 +580,13 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
             ScriptNet _sender = new ScriptNet();
             Net_ST.I.Call_SocialLink(_sender, _s_type, _s_id, false);
             yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sender, _result));
-            if (_result.IsError != Net_Result.FAIL_TYPE.NONE)
+            if (_result.IsError != MSG_TYPE.NONE)
             {
                 if (_result.m_netType == MSG_TYPE.SERVER_MSG_ALREADY_USE_VAL)
                 {
                     Net_ST.I.Call_Logout(_sender);
                     yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sender, _result));
-                    if (_result.IsError == Net_Result.FAIL_TYPE.NONE)
+                    if (_result.IsError == MSG_TYPE.NONE)
                     {
                         Net_ST.I.ACCOUNT_Init();
                         Net_ST.I.Call_Logout(this);
@@ -647,7 +647,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
         ScriptNet _sender = new ScriptNet();
         Net_ST.I.Call_PrivateValGet(_sender, "nick");
         yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sender, _result));
-        if (_result.IsError != Net_Result.FAIL_TYPE.NONE)
+        if (_result.IsError != MSG_TYPE.NONE)
         {
             Debug.LogError("네트워크 에러 Check_PrivateVal_FOR_TEST: " + _result.m_netType + "[" + _result.m_msg_sand + "]");
             STM.I.Default_Event(this, m_PopupParent.transform, _result.m_netType, _result.m_msg_receive);
@@ -664,7 +664,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
         ScriptNet _sender = new ScriptNet();
         Net_ST.I.Call_PrivateValSet(_sender, "nick", _nick);
         yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sender, _result));
-        if (_result.IsError != Net_Result.FAIL_TYPE.NONE)
+        if (_result.IsError != MSG_TYPE.NONE)
         {
             Debug.LogError("네트워크 에러 Check_PrivateVal_FOR_TEST: " + _result.m_netType + "[" + _result.m_msg_sand + "]");
             STM.I.Default_Event(this, m_PopupParent.transform, _result.m_netType, _result.m_msg_receive);
@@ -925,7 +925,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
         Net_ST.I.Clear_Coroutine(this);
         Net_ST.I.Call_PrivateValAdd(_sender, "heart2", -1);
         yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sender, _result));
-        if (_result.IsError != Net_Result.FAIL_TYPE.NONE)
+        if (_result.IsError != MSG_TYPE.NONE)
         {
             Debug.LogError("네트워크 에러 Dec_Heart2: " + _result.m_netType + "[" + _result.m_msg_sand + "]");
             STM.I.Default_Event(this, transform, _result.m_netType, _result.m_msg_receive);

@@ -338,7 +338,7 @@ public class ScriptPopupExit : MonoBehaviour, MonoBehaviour_Event
 				yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sender, _result));
 				// On error the coroutine ends, so the cached list, the rows and the scrolling are
 				// left as they were.
-				if(_result.IsError != eNetError.NONE)
+				if(_result.IsError != MSG_TYPE.NONE)
 				{
 					Debug.LogError("네트워크 에러 Check_List_0: " + _result.m_netType.ToString() +"["+ _result.m_msg_sand + "]");
 					STM.I.Default_Event(this, this.transform, _result.m_netType, _result.m_msg_receive);

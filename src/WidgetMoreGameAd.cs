@@ -259,7 +259,7 @@ public class WidgetMoreGameAd : MonoBehaviour, MonoBehaviour_Event
 				yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sender, _result));
 				
 				// On error the saved list stays as it is and no rows are rebuilt.
-				if (_result.IsError != Net_ST.NetMsg.Error_0)
+				if (_result.IsError != MSG_TYPE.NONE)
 				{
 					Debug.LogError("네트워크 에러 Check_List_0: " + _result.m_netType + "[" + _result.m_msg_sand + "]");
 					STM.I.Default_Event(this, transform, _result.m_netType, _result.m_msg_receive);

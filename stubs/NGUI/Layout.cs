@@ -1,0 +1,42 @@
+// Replacement for the NGUI UI plug-in, written from its callers: UITable.Reposition lays the active
+// children out in rows of `columns` (0: one row) with `padding` around each widget; UIScrollView.
+// ResetPosition puts the scroll view back where it started; UICenterOnChild is only switched on and off.
+using System.Collections.Generic;
+using UnityEngine;
+
+public class UITable : MonoBehaviour
+{
+	public int columns;
+	public Vector2 padding = Vector2.zero;
+
+	public void Reposition()
+	{
+		float x = 0f, y = 0f, rowHeight = 0f;
+		int col = 0;
+		for (int i = 0; i < transform.childCount; i++)
+		{
+			Transform t = transform.GetChild(i);
+			if (!t.gameObject.activeSelf) continue;
+			UIWidget w = t.GetComponent<UIWidget>();
+			float cw = (w != null ? w.width : 0) + padding.x * 2f;
+			float ch = (w != null ? w.height : 0) + padding.y * 2f;
+			t.localPosition = new Vector3(x, y, t.localPosition.z);
+			x += cw;
+			if (ch > rowHeight) rowHeight = ch;
+			if (columns > 0 && ++col >= columns) { col = 0; x = 0f; y -= rowHeight; rowHeight = 0f; }
+		}
+	}
+}
+
+public class UIScrollView : MonoBehaviour
+{
+	bool mHasOrigin;
+	Vector3 mOrigin;
+
+	void Awake() { Remember(); }
+	void Remember() { if (!mHasOrigin) { mHasOrigin = true; mOrigin = transform.localPosition; } }
+
+	public void ResetPosition() { Remember(); transform.localPosition = mOrigin; }
+}
+
+public class UICenterOnChild : MonoBehaviour { }
