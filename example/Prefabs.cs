@@ -20,8 +20,8 @@ public static class Prefabs
 		{
 			s_built = true;
 			Atlases();
-			foreach (var b in new System.Func<GameObject>[] { Ok, YesNo, Text, Exit, EyeCatch, Loading, Attendance, BannerBig,
-				Coupon, FiveStar, Flag, GachaDetail, Gacha, InvenDetail, Inven, Tutorial, Language, LeaveAccount, Mail,
+			foreach (var b in new System.Func<GameObject>[] { Ok, Text, Exit, EyeCatch, Loading, Attendance, BannerBig,
+				Coupon, FiveStar, Flag, GachaDetail, Gacha, InvenDetail, Inven, Tutorial, Language, LeaveAccount, MailPrefabs.Detail, Mail,
 				Option, Policy, Ranking_Detail, Ranking, ShopDetail, Shop, ShopLite, Social, CharacterSelect, OfflineIcon })
 			{
 				var go = b();
@@ -39,7 +39,6 @@ public static class Prefabs
 	public static readonly Dictionary<string, string> STMPaths = new Dictionary<string, string>
 	{
 		{ "Prefabs/Ui_Popup/PopupOk", "PopupOk" },
-		{ "Prefabs/Ui_Popup/PopupYesNo", "PopupYesNo" },
 		{ "Prefabs/Ui_Popup/PopupText", "PopupText" },
 		{ "Prefabs/Ui_Popup/PopupExit", "PopupExit" },
 		{ "Prefabs/Ui_Popup/PopupEyeCatch", "PopupEyeCatch" },
@@ -59,16 +58,13 @@ public static class Prefabs
 
 	// ---- popups STM opens ----
 
-	static GameObject Ok() => OkBase("PopupOk", false);
-	static GameObject YesNo() => OkBase("PopupYesNo", true);
-
-	static GameObject OkBase(string name, bool cancel)
+	static GameObject Ok()
 	{
-		var root = Popup<ScriptPopupOk>(name, out var s, out var shadow);
+		var root = Popup<ScriptPopupOk>("PopupOk", out var s, out var shadow);
 		s.m_titleLabel = Label(root, "Label_title").gameObject;
 		s.m_textLabel = Label(root, "Label_text").gameObject;
 		s.m_BtnOk = Btn(root, "BtnOk", s, "Close");
-		s.m_BtnCancel = Btn(root, "BtnCancel", s, "Close", active: cancel);
+		s.m_BtnCancel = Btn(root, "BtnCancel", s, "Close");
 		s.m_BtnClose = Btn(root, "BtnClose", s, "Close");
 		EventDelegate.Add(shadow.GetComponent<UIEventTrigger>().onClick, Ed(s, "Close"));
 		return root;
@@ -102,7 +98,7 @@ public static class Prefabs
 		s.m_item_panel = Table(root, "Panel_list", out s.m_item_table);
 		EventDelegate.Add(Add<UIEventTrigger>(s.m_item_panel).onPress, Ed(s, "Press_URL"));
 		s.m_item_rowObj = Row(s.m_item_table, "Item_0", s, "Click_URL", "poster");
-		Add<UICenterOnChild>(s.m_item_rowObj);
+		Add<UICenterOnChild>(s.m_item_rowObj).enabled = false;
 		s.m_3_item_panel = Table(root, "Panel_list3", out s.m_3_item_table);
 		s.m_3_item_rowObj = Row(s.m_3_item_table, "Item_0", s, "Click_URL", "poster");
 		s.m_3_item_scroll = Sprite(root, "Scroll_list3").gameObject;
@@ -120,9 +116,9 @@ public static class Prefabs
 		s.m_sprite = Sprite(root, "Sprite_ani").gameObject;
 		s.m_sprite.AddComponent<AF_SPRITE_ANI>();
 		s.m_frame_back = Sprite(root, "Sprite_back").gameObject;
-		var fade = s.m_frame_back.AddComponent<TweenAlpha>();
+		var fade = s.m_sprite.AddComponent<TweenAlpha>();
 		fade.from = 0f; fade.to = 1f; fade.duration = 0.3f; fade.enabled = false;
-		root.AddComponent<UIPlayTween>().tweenTarget = s.m_frame_back;
+		root.AddComponent<UIPlayTween>().tweenTarget = s.m_sprite;
 		return root;
 	}
 
@@ -513,6 +509,7 @@ public static class Prefabs
 		for (int i = 0; i < 3; i++)
 			Sprite(root, "Character" + i, "character_" + i);
 		root.AddComponent<PopupPauseBehaviour>();
+		Btn(root, "BtnClose", root.AddComponent<CharacterSelectClose>(), "Close");
 		return root;
 	}
 

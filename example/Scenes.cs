@@ -13,6 +13,9 @@ public static class Scenes
 		SceneManager.RegisterScene("DrillerMain", DrillerMain);
 		SceneManager.RegisterScene("SkeletonMain", SkeletonMain);
 		SceneManager.RegisterScene("MainTestScene", MainTestScene);
+		SceneManager.RegisterScene("game_scene", () => Obj(null, "game_scene")); // the game itself is not in the files
+		foreach (var ci in new[] { "CiScene", "CI" }) // the logo scene: it moves on to the lobby
+			SceneManager.RegisterScene(ci, () => SceneManager.LoadScene("DrillerMain"));
 	}
 
 	static GameObject PopupParent(GameObject root)
@@ -181,7 +184,7 @@ public static class Scenes
 		ad.position = BannerAdPositionType.Bottom;
 		ad.show = true;
 		Obj(root, "FrameRate").AddComponent<FrameRate>();
-		Obj(root, "KeepOnLoad").AddComponent<DonnotDestroyOnLoad>();
+		Obj(null, "KeepOnLoad").AddComponent<DonnotDestroyOnLoad>();
 		var sound = Obj(root, "Sound");
 		sound.AddComponent<AudioSource>();
 		sound.AddComponent<EffectSoundBehaviour>();

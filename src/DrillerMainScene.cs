@@ -303,6 +303,11 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
                 return;
             case "ok_튜토리얼종료":
                 this.loadGameScene = true;
+                if (!this.sceneLoadCalled)
+                {
+                    this.sceneLoadCalled = true;
+                    base.StartCoroutine(this.LoadSceneAsyncToGame());
+                }
                 return;
             case "ok_게임종료":
                 Net_ST.I.Exit();
@@ -314,7 +319,7 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
                 SceneManager.LoadScene("CiScene");
                 return;
             case "ok_탈퇴한다":
-                this.Make_Popup(this.m_PopupLeaveAccount, false);
+                this.Make_Popup(this.m_PopupLeaveAccount, true); // the yes popup is still closing under the parent
                 return;
             case "ok_문의한다":
                 return;
@@ -412,6 +417,7 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 	private IEnumerator ReadyTouchRoutine()
 	{
 		yield return Singleton<DataManager>.Instance.LoadAllNetworkData();
+		yield return this.WeekAttendCheck();
 		yield return this.TapjoyCheck();
 		yield return this.WaitFiveStar();
 		yield return this.RankingReceiver();
@@ -472,7 +478,7 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 					Net_ST.I.SAVETEXT("FIVE_STAR_VIEW", "0");
 					yield break;
 				}
-				yield return null;
+				else yield break;
 			}
 		}
 		Net_ST.I.SAVETEXT("FIVE_STAR_VIEW", "end");
@@ -695,9 +701,9 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 			{
 				SetState(DrillerMainScene.UI_STATE.CHECK_JOIN);
 			}
+			this.m_MailCount.SetActive(STD.I.m_myNewMail != "0");
+			this.m_MailCount.transform.Find("Label").GetComponent<UILabel>().text = STD.I.m_myNewMail;
 		}));
-		this.m_MailCount.SetActive(STD.I.m_myNewMail != "0");
-		this.m_MailCount.transform.Find("Label").GetComponent<UILabel>().text = STD.I.m_myNewMail;
         StartCoroutine(Net_ST.I.OFF_Load(null, delegate
         {
             SetState(DrillerMainScene.UI_STATE.CHECK_SOCIAL);

@@ -95,6 +95,7 @@ public partial class Net_ST
 	private StreamWriter m_writer;
 	private string m_address;
 	private volatile bool m_isExit;
+	private AutoResetEvent m_wake = new AutoResetEvent(false);
 
 	partial void Init_Mail();
 	partial void Init_Inven();
@@ -134,6 +135,7 @@ public partial class Net_ST
 				m_isConnect = false;
 			}
 		}
+		m_wake.Set();
 		if (m_thread == null || !m_thread.IsAlive)
 		{
 			m_thread = new Thread(Run);
@@ -192,7 +194,8 @@ public partial class Net_ST
 			catch (Exception)
 			{
 				_client.Close();
-				Thread.Sleep(500);
+				// 서버가 없으면 잠시 뒤 다시 (Connect 가 깨우면 바로)
+				m_wake.WaitOne(500);
 				continue;
 			}
 			StreamReader _reader = new StreamReader(_client.GetStream(), new UTF8Encoding(false));

@@ -899,6 +899,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
         if (Application.platform == RuntimePlatform.WindowsEditor)
         {
             StartCoroutine(Dec_Heart2_AD());
+            Destroy(_loading);
         }
         else
         {

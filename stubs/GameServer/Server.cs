@@ -19,7 +19,8 @@
  * partial of Account (per player) or in Server fields; seed data is read from Data (the JSON file,
  * one section per area). Hooks: m_newMailCount (the login reply's new-mail count), m_onLogin (runs
  * before the reply is made, with the account's previous last login), m_onDisconnect.
- * c.Push(type, payload) sends a push to that client.
+ * c.Push(type, payload) sends a push to that client; lines a handler adds to c.m_afterReply go to
+ * the requesting client right after its reply.
  */
 using System;
 using System.Collections.Generic;
@@ -70,6 +71,7 @@ namespace GameServer
 			public Account m_account;
 			internal TcpClient m_tcp;
 			internal StreamWriter m_writer;
+			public List<string> m_afterReply = new List<string>();
 
 			public void Push(string _type, string _payload)
 			{
@@ -181,6 +183,8 @@ namespace GameServer
 				{
 					string _reply = Handle(_c, _line);
 					if (_reply != null) _c.Write(_reply);
+					foreach (string _later in _c.m_afterReply) _c.Write(_later);
+					_c.m_afterReply.Clear();
 				}
 			}
 			catch (Exception) { }
@@ -242,7 +246,14 @@ namespace GameServer
 			string _dir = Path.Combine(Path.GetTempPath(), "GameServer_img");
 			Directory.CreateDirectory(_dir);
 			string _path = Path.Combine(_dir, _name);
-			if (!File.Exists(_path)) File.WriteAllBytes(_path, BlankPng(_width, _height));
+			// 크기가 바뀌었으면 다시 쓴다 (다른 서버가 읽는 중일 수 있어 옮겨서 바꾼다)
+			byte[] _png = BlankPng(_width, _height);
+			if (!File.Exists(_path) || !File.ReadAllBytes(_path).AsSpan().SequenceEqual(_png))
+			{
+				string _tmp = _path + "." + Guid.NewGuid().ToString("N");
+				File.WriteAllBytes(_tmp, _png);
+				File.Move(_tmp, _path, true);
+			}
 			return new Uri(_path).AbsoluteUri;
 		}
 
@@ -404,7 +415,7 @@ namespace GameServer
 					string _icon = (string)_g["icon"];
 					string _ext = Path.GetExtension(_icon);
 					string _base = _icon.Substring(0, _icon.Length - _ext.Length);
-					ImageUrl(_base + "_i" + _ext);
+					ImageUrl(_base + "_i" + _ext, 128, 128);
 					ImageUrl(_base + "_l" + _ext, 256, 64);
 					ImageUrl(_base + "_a" + _ext, 256, 64);
 					_sb.Append("|" + (string)_g["name"] + "|" + (string)_g[_store] + "|portrait|" + ImageUrl(_icon) + "|4");
@@ -435,7 +446,8 @@ namespace GameServer
 		/// <summary> 개인 값 쓰기: 닉네임은 계정마다 달라야 한다 </summary>
 		public void SetValue(Account _a, string _key, string _value)
 		{
-			if (_key == "nick" && m_accounts.Values.Any(_o => _o != _a && _o.Get("nick") == _value)) throw new Fail("SERVER_MSG_ALREADY_USE_VAL");
+			// 빈 닉은 아무도 갖지 않은 것; 순위표에 시드된 닉도 이미 쓰는 것
+			if (_key == "nick" && _value != string.Empty && (RankNickSeeded(_value) || m_accounts.Values.Any(_o => _o != _a && _o.Get("nick") == _value))) throw new Fail("SERVER_MSG_ALREADY_USE_VAL");
 			_a.m_values[_key] = Clean(_value);
 		}
 

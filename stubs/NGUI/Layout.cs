@@ -1,6 +1,7 @@
 // Replacement for the NGUI UI plug-in, written from its callers: UITable.Reposition lays the active
 // children out in rows of `columns` (0: one row) with `padding` around each widget; UIScrollView.
-// ResetPosition puts the scroll view back where it started; UICenterOnChild is only switched on and off.
+// ResetPosition puts the scroll view back where it started; UICenterOnChild, when switched on, centres the
+// scroll view above it on its nearest active child.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -39,4 +40,24 @@ public class UIScrollView : MonoBehaviour
 	public void ResetPosition() { Remember(); transform.localPosition = mOrigin; }
 }
 
-public class UICenterOnChild : MonoBehaviour { }
+public class UICenterOnChild : MonoBehaviour
+{
+	void OnEnable()
+	{
+		Transform panel = transform;
+		while (panel != null && panel.GetComponent<UIScrollView>() == null) panel = panel.parent;
+		if (panel == null) return;
+		Vector3 best = Vector3.zero;
+		bool found = false;
+		for (int i = 0; i < transform.childCount; i++)
+		{
+			Transform c = transform.GetChild(i);
+			if (!c.gameObject.activeSelf) continue;
+			Vector3 p = Vector3.zero;
+			for (Transform t = c; t != panel; t = t.parent) p += t.localPosition;
+			if (!found || (p + panel.localPosition).sqrMagnitude < (best + panel.localPosition).sqrMagnitude) best = p;
+			found = true;
+		}
+		if (found) panel.localPosition = -best;
+	}
+}

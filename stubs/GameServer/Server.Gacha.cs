@@ -1,0 +1,59 @@
+/*
+ * Stand-in for the game server's gacha boxes and daily attendance. Seed data "gacha": per box type a
+ * list of [items "id:amount,...", whole-number weight, result text]. GACHA_MSG replies the list
+ * (count, then items|weight per entry); GACHA draws one entry by weight, puts its items in the
+ * inventory and replies its result text and the player's gem count. The first login of a day
+ * advances login_reward, the attendance slot, round the login_goods slots.
+ */
+using System;
+using System.Linq;
+using System.Text.Json.Nodes;
+
+namespace GameServer
+{
+	public partial class Server
+	{
+		public Random m_gachaRandom = new Random();
+
+		partial void Regist_Gacha()
+		{
+			m_handlers["GACHA_MSG"] = (c, t) =>
+			{
+				NeedLogin(c);
+				JsonArray _list = GachaList(t[0]);
+				return _list.Count + string.Concat(_list.Select(_e => "|" + (string)_e[0] + "|" + (int)_e[1]));
+			};
+			m_handlers["GACHA"] = (c, t) =>
+			{
+				Account _me = NeedLogin(c);
+				JsonArray _list = GachaList(t[0]);
+				int _roll = m_gachaRandom.Next(_list.Sum(_e => (int)_e[1]));
+				JsonNode _prize = _list.First(_e => (_roll -= (int)_e[1]) < 0);
+				Gacha_Give(_me, (string)_prize[0]);
+				return (string)_prize[2] + "|" + _me.GetInt("gem");
+			};
+			m_onLogin.Add(_a =>
+			{
+				string _last = string.IsNullOrEmpty(_a.m_lastLogin) ? _a.m_joinDate : _a.m_lastLogin;
+				if (_last.Substring(0, 10) != Now().Substring(0, 10))
+					_a.m_values["login_reward"] = ((_a.GetInt("login_reward") + 1) % Data["login_goods"].AsArray().Count).ToString();
+			});
+		}
+
+		// 돈(0 골드, 1 별, 2 하트)은 계정 값에, 나머지는 인벤 칸에. 칸이 모자라면 아무것도 넣지 않는다
+		private void Gacha_Give(Account _a, string _items)
+		{
+			string[] _money = { "gold", "gem", "heart" };
+			int[][] _list = _items.Split(',').Select(_x => _x.Split(':').Select(int.Parse).ToArray()).ToArray();
+			if (!AddItems(_a, _list.Where(_i => _i[0] >= _money.Length))) throw new Fail("SERVER_MSG_NOT_ENOUGH_VAL");
+			foreach (int[] _i in _list.Where(_i => _i[0] < _money.Length)) _a.m_values[_money[_i[0]]] = (_a.GetInt(_money[_i[0]]) + _i[1]).ToString();
+		}
+
+		private JsonArray GachaList(string _type)
+		{
+			JsonNode _list = Data["gacha"][_type];
+			if (_list == null) throw new Fail("SERVER_MSG_WRONG_REQUEST");
+			return _list.AsArray();
+		}
+	}
+}
