@@ -405,6 +405,10 @@ public partial class Net_ST
 		case MSG_TYPE.INVEN_MONEY:
 			int.TryParse(_msg.NextToken(), out INVEN_GEM);
 			break;
+		case MSG_TYPE.OFF_LOAD:
+			int _count = int.Parse(_msg.NextToken());
+			for (int i = 0; i < _count; i++) Set_OffValue(_msg.NextToken(), _msg.NextToken());
+			break;
 		}
 		Action<MSG_paser, MSG_paser> _area;
 		if (m_onReceive.TryGetValue(_type, out _area)) _area(new MSG_paser(_line, 2), _req == null ? null : new MSG_paser(_req.m_line, 2));
@@ -537,11 +541,6 @@ public partial class Net_ST
 		{
 			QueueObj _result = Request_Wait(MSG_TYPE.OFF_LOAD, _data == null ? new object[0] : new List<string>(_data.Keys).ToArray());
 			while (!_result.m_isDone) yield return null;
-			if (_result.IsError == MSG_TYPE.NONE)
-			{
-				int _count = int.Parse(_result.m_msg_receive.NextToken());
-				for (int i = 0; i < _count; i++) Set_OffValue(_result.m_msg_receive.NextToken(), _result.m_msg_receive.NextToken());
-			}
 		}
 		if (_data != null)
 		{

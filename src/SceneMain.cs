@@ -147,7 +147,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
                 SceneManager.LoadScene("CiScene");
                 break;
             case "ok_탈퇴한다":
-                Make_Popup(m_PopupLeaveAccount);
+                Make_Popup(m_PopupLeaveAccount, true); // the yes popup is still closing under the parent
                 break;
             case "ok_문의한다":
                 break;
