@@ -41,7 +41,7 @@ public sealed class Harness : IDisposable
 	}
 
 	/// <summary>Forgets the game's static singletons and services so each test starts as a new run.</summary>
-	static void ResetGame()
+	public static void ResetGame()
 	{
 		var net = Field(typeof(Net_ST));
 		if (net.GetValue(null) is Net_ST n)

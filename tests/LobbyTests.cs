@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -21,7 +20,7 @@ static class Lobby
 	/// <summary>The app starts again on the same device (same PlayerPrefs, same server).</summary>
 	public static void Restart(Harness h)
 	{
-		typeof(Harness).GetMethod("ResetGame", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+		Harness.ResetGame();
 		Host.Reset();
 		SceneManager.LoadScene("DrillerMain");
 	}
