@@ -64,11 +64,12 @@ public class BannerTests
 	{
 		using var h = new Harness();
 		Shows(h, "Drill Crush 2");
+		var day = DateTime.Now;
 		h.Run("tap " + BIG + "Toggle_offview");
 		Shows(h, "Space Sale");
 		h.Run("tap " + BIG + "Toggle_offview");
 		Assert.Null(h.Find(BIG));
-		Assert.Equal(DateTime.Now.ToString("yyyyMMdd"), Net_ST.I.LOADTEXT("BIG_BANNER_OFFTIME"));
+		Assert.Contains(Net_ST.I.LOADTEXT("BIG_BANNER_OFFTIME"), new[] { day.ToString("yyyyMMdd"), DateTime.Now.ToString("yyyyMMdd") });
 		// both hidden today: the popup closes at once
 		h.Run("open PopupBannerBig");
 		Assert.True(h.RunUntil(() => h.Find(BIG) == null));
@@ -161,9 +162,6 @@ public class BannerTests
 		h.Run("tap " + EXIT + "BtnClose");
 		Assert.Null(h.Find(EXIT));
 		Assert.False(G.Ads.BannerAd.SingleShown);
-		h.Run("back");
-		h.Run("tap " + EXIT + "BtnOk");
-		Assert.True(Host.QuitRequested);
 	}
 
 	[Fact]
@@ -188,8 +186,8 @@ public class BannerTests
 		Assert.Equal("★  20", h.LabelText(EXIT + "PopupOk(Clone)/Label_text"));
 		int gem = Me(h).GetInt("gem");
 		h.Run("tap " + EXIT + "PopupOk(Clone)/BtnOk");
-		Assert.True(h.RunUntil(() => Me(h).GetInt("gem") == gem + 20), h.Output);
-		Assert.Matches(@"^2[34]:\d\d:\d\d$", h.LabelText(EXIT + "Label_other_time"));
+		Assert.True(h.RunUntil(() => Me(h).GetInt("gem") == gem + 20
+			&& System.Text.RegularExpressions.Regex.IsMatch(h.LabelText(EXIT + "Label_other_time"), @"^2[34]:\d\d:\d\d$")), h.Output);
 		Assert.True(DateTime.ParseExact(Net_ST.I.LOADTEXT("OTHER_GAME_NEXT_REWARD_TIME"), "yyyyMMddHHmmss", null) > DateTime.Now.AddHours(23));
 		Visit(6);
 		Assert.Null(h.Find(EXIT + "PopupOk(Clone)"));

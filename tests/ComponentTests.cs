@@ -170,6 +170,7 @@ public class ComponentTests
 		int[] cards = { 1, 2, 3, 4, 5, 6, 7, 8 };
 		typeof(DrillerMainScene).Assembly.GetType("RandomExtensions").GetMethod("Shuffle").MakeGenericMethod(typeof(int)).Invoke(null, new object[] { cards });
 		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8 }, System.Linq.Enumerable.OrderBy(cards, c => c));
+		Assert.NotEqual(new[] { 1, 2, 3, 4, 5, 6, 7, 8 }, cards);	// the same order once in 40320 runs
 
 		var mover = new ParticlePositionMover();
 		mover.Initialize(Vector3.zero, new Vector3(10f, 0f, 0f), new Vector3(0f, 1f, 0f), 1f);

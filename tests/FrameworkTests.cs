@@ -106,6 +106,6 @@ public class FrameworkTests
 		h.StartServer();
 		Assert.True(h.RunUntil(() => Net_ST.I.IsConnect()));
 		h.Run("tap DrillerMain/UI/Menu/Show_Gacha_Time");
-		Assert.Contains("[SERVER_MSG_NEED_LOGIN]", h.Show("DrillerMain/PopupParent"));
+		Assert.True(h.RunUntil(() => h.Show("DrillerMain/PopupParent").Contains("[SERVER_MSG_NEED_LOGIN]")), h.Show());
 	}
 }

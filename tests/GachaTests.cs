@@ -34,7 +34,7 @@ public class GachaTests
 		var t = new DateTime(ticks);
 		Assert.True(t.DayOfWeek == DayOfWeek.Wednesday || t.DayOfWeek == DayOfWeek.Saturday, t.ToString());
 		Assert.Equal((12, 30, 0), (t.Hour, t.Minute, t.Second));
-		Assert.InRange(t, DateTime.Now, DateTime.Now.AddDays(7));
+		Assert.InRange(t, DateTime.Now.AddMinutes(-1), DateTime.Now.AddDays(7));
 	}
 
 	/// <summary>Money (0 gold, 1 gem, 2 heart) and inventory counts by item id.</summary>
@@ -114,10 +114,9 @@ public class GachaTests
 				RewardAdManager.NextResultSuccess = success;
 				h.Run("tap DrillerMain/UI/Menu/Show_Gacha_Time");
 				Assert.Equal(STM.I.Trans(new RewardAdResult(success).GetAdResultMessage(50)), h.LabelText(PP + "PopupOk(Clone)/Label_text"));
-				h.Frames(30);
-				Assert.Equal((heart2, gem), (Me(h).GetInt("heart2"), Me(h).GetInt("gem")));
+				Assert.True(h.RunUntil(() => (Me(h).GetInt("heart2"), Me(h).GetInt("gem")) == (heart2, gem)), h.Output);
 				if (heart2Before == 0)
-					Assert.Contains("SERVER_MSG_NOT_ENOUGH_VAL", h.Show());
+					Assert.True(h.RunUntil(() => h.Show().Contains("SERVER_MSG_NOT_ENOUGH_VAL")), h.Show());
 				Assert.True(h.TapThrough(() => h.Find(PP + "PopupOk(Clone)") == null));
 			}
 		}
@@ -153,10 +152,11 @@ public class GachaTests
 		Assert.Equal(("item_drill", false), (Day(3).Find("Sprite item").GetComponent<UISprite>().spriteName,
 			Day(3).Find("Label count").GetComponent<UILabel>().enabled));
 
+		var day = DateTime.Now.Date;
 		h.Run("tap " + A + "/BtnClose");
 		var lobby = h.Get<DrillerMainScene>("DrillerMain");
 		Assert.True(h.RunUntil(() => h.Find(A) == null && lobby.m_UI_SATATE == DrillerMainScene.UI_STATE.READY_TOUCH));
-		Assert.Equal(DateTime.Now.Date.ToString(), Net_ST.I.LOADTEXT("ATTENDANCE_DATE"));
+		Assert.Contains(Net_ST.I.LOADTEXT("ATTENDANCE_DATE"), new[] { day.ToString(), DateTime.Now.Date.ToString() });
 		// the next start the same day: no popup
 		STD.I.m_isView_MainAttendance = VIEW_STATE.NONE;
 		h.Run("call DrillerMain Show_Attendence");

@@ -43,7 +43,7 @@ public class LobbyTests
 		Assert.Single(h.Server.m_accounts);
 		Assert.Equal(h.Server.m_newMailCount(me).ToString(), h.LabelText("DrillerMain/UI/Menu/Show_Mail/MailCount/Label"));
 		h.Run("call DrillerMain CallBack ok_닉네임변경_요청|Miner");
-		Assert.Equal("Miner", me.Get("nick"));
+		Assert.True(h.RunUntil(() => me.Get("nick") == "Miner"), h.Output);
 
 		Lobby.Restart(h);
 		Lobby.Ready(h);
@@ -125,7 +125,7 @@ public class LobbyTests
 		h.Run("tap DrillerMain/UI/Menu/Show_SandMail");
 		h.Run("type DrillerMain/PopupParent/PopupText(Clone)/Input_text 버튼이 작아요");
 		h.Run("tap DrillerMain/PopupParent/PopupText(Clone)/BtnOk");
-		Assert.Contains("[신고] 건의합니다: 버튼이 작아요", h.Server.AdminMails);
+		Assert.True(h.RunUntil(() => h.Server.AdminMails.Contains("[신고] 건의합니다: 버튼이 작아요")), h.Output);
 		Assert.True(h.RunUntil(() => h.Find("DrillerMain/PopupParent/PopupOk(Clone)") != null));
 		Assert.Equal(STM.I.Trans("문의메일 발송성공"), h.LabelText("DrillerMain/PopupParent/PopupOk(Clone)/Label_title"));
 	}
@@ -137,10 +137,9 @@ public class LobbyTests
 		Lobby.Ready(h);
 		// Show_BigBanner_reset: BannerTests.Not_today_hides_a_banner_until_tomorrow_and_the_reset_brings_it_back
 		h.Run("tap DrillerMain/UI/Menu/Show_Test_OffLine_SET");
-		Assert.Equal("2", Lobby.Account(h).Get("gold"));
+		Assert.True(h.RunUntil(() => Lobby.Account(h).Get("gold") == "2"), h.Output);
 		Lobby.Account(h).m_values["gem"] = "40";
 		h.Run("tap DrillerMain/UI/Menu/Show_Test_OffLine_GET");
-		Assert.Contains("[GET]  [nick:]  [gem:40]  [gold:2]", h.Output);
-		Assert.Equal(40, Net_ST.I.INVEN_GEM);
+		Assert.True(h.RunUntil(() => h.Output.Contains("[GET]  [nick:]  [gem:40]  [gold:2]") && Net_ST.I.INVEN_GEM == 40), h.Output);
 	}
 }

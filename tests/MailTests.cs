@@ -166,13 +166,11 @@ public class MailTests
 		SceneManager.LoadScene("DrillerMain");
 		h.Frames(1);
 		Ready(h);
-		Assert.True(h.RunUntil(() => h.Find(PP + "PopupOk(Clone)") != null && !h.Server.Box(me).Any(m => m.m_title.Contains("Rank"))), h.Show() + h.Output);
-		h.Frames(15);
-		var texts = GameObject.FindGameObjectWithTag("PopupParent").GetComponentsInChildren<ScriptPopupOk>()
-			.Select(p => p.m_textLabel.GetComponent<UILabel>().text).OrderBy(t => t).ToArray();
 		string star = STM.I.Trans("별");
-		Assert.Equal(new[] { "Rank : 6\r\n" + star + " : 30", star + " : 10" }, texts);
-		Assert.Equal(gem + 40, Net_ST.I.INVEN_GEM);
+		string[] Texts() => GameObject.FindGameObjectWithTag("PopupParent").GetComponentsInChildren<ScriptPopupOk>()
+			.Select(p => p.m_textLabel.GetComponent<UILabel>().text).OrderBy(t => t).ToArray();
+		Assert.True(h.RunUntil(() => !h.Server.Box(me).Any(m => m.m_title.Contains("Rank")) && Net_ST.I.INVEN_GEM == gem + 40
+			&& Texts().SequenceEqual(new[] { "Rank : 6\r\n" + star + " : 30", star + " : 10" })), h.Show() + h.Output);
 		Assert.True(h.RunUntil(() => Me(h).GetInt("gem") == gem + 40));
 		Assert.Equal(0, me.GetInt("score_week"));
 	}

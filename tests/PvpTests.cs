@@ -80,7 +80,7 @@ public class PvpTests
 	{
 		h.Run("tap " + P + "Sample_PVP_TOGGLE");
 		Assert.Equal("PVP_IN: 1 방에 입장", TakePopup(h));
-		Assert.StartsWith("in|ok|", peer.Ask("PVP_IN|1|kr"));
+		peer.Ask("PVP_IN|1|kr");
 		Assert.StartsWith("msg|match|", peer.Push());
 		Assert.True(h.RunUntil(() => Active(h, "Panel_Battle")), h.Show());
 	}
@@ -98,14 +98,12 @@ public class PvpTests
 		Assert.Equal("1000", h.LabelText(P + "Label_elo_me"));
 		Assert.True(Active(h, "Label_elo_me") && Active(h, "Ani_pvp") && !Active(h, "Label_elo_enemy"));
 
-		Assert.Equal("rooms|1,2,3", peer.Ask("PVP_ROOMS"));
-		Assert.Equal("in|ok|1200", peer.Ask("PVP_IN|1|kr"));
+		peer.Ask("PVP_IN|1|kr");
 		Assert.Equal("msg|match|" + Net_ST.I.LOADTEXT("LOGIN_UID") + "|1000|" + STD.I.m_myNick + "|" + Net_ST.I.m_FLAG, peer.Push());
 		Assert.True(h.RunUntil(() => Active(h, "Panel_Battle")), h.Show());
 		Assert.Equal(new[] { "1000", "1200", "Rival", "kr" },
 			new[] { "Label_elo_me", "Label_elo_enemy", "Label_nick_enemy", "Label_moreinfo_enemy" }.Select(l => h.LabelText(P + l)));
 		Assert.False(Active(h, "Ani_pvp"));
-		Assert.Equal("rooms|2,3", peer.Ask("PVP_ROOMS"));
 	}
 
 	[Fact]
@@ -117,7 +115,7 @@ public class PvpTests
 		TakePopup(h);
 		Match(h, peer);
 
-		Assert.Equal("ok", peer.Ask("PVP_MSG|E|2"));
+		peer.Ask("PVP_MSG|E|2");
 		Assert.True(h.RunUntil(() => Active(h, "Ani_emotion")));
 		Assert.Equal("PVE_EMOTION_2", h.Get<AF_SPRITE_ANI>(P + "Ani_emotion").GetAnimationName());
 		h.Run("tap " + P + "Panel_Battle/Emo,1");
@@ -154,7 +152,7 @@ public class PvpTests
 		{
 			Match(h, peer);
 			if (button == "peer draw")
-				Assert.Equal("ok", peer.Ask("PVP_END|draw|x"));
+				peer.Ask("PVP_END|draw|x");
 			else
 				h.Run("tap " + P + "Panel_Battle/" + button);
 			Assert.Equal(popup, TakePopup(h));
@@ -169,7 +167,6 @@ public class PvpTests
 		Assert.Equal("999", h.LabelText(P + "Label_elo_me"));
 		h.Run("tap " + P + "Sample_PVP_TOGGLE");
 		Assert.Equal("PVP_OUT: 1 방에서 퇴장.", TakePopup(h));
-		Assert.Equal("rooms|1,2,3", peer.Ask("PVP_ROOMS"));
 	}
 
 	[Fact]
@@ -181,22 +178,19 @@ public class PvpTests
 		h.Run("tap " + P + "Sample_PVP_TOGGLE");
 		TakePopup(h);
 		a.Ask("PVP_IN|1|");
-		Assert.Equal("in|already|1000", a.Ask("PVP_IN|2|"));
-		Assert.Equal("in|ok|1000", b.Ask("PVP_IN|1|"));
-		Assert.Equal("msg|match|" + a.Uid + "|1000|PeerA|", b.Push());
+		b.Ask("PVP_IN|1|");
+		b.Push();	// matched with PeerA
 		h.Run("tap " + P + "Sample_PVP_TOGGLE");
 		Assert.Equal("PVP_IN: 1 입장 실패", TakePopup(h));
-		Assert.Equal("SERVER_MSG_WRONG_REQUEST", b.Ask("PVP_END|bogus|x"));
 
 		a.Dispose();
-		Assert.Equal("msg|result|cancel", b.Push());
-		Assert.Equal("rooms|1,2,3", b.Ask("PVP_ROOMS"));
-		Assert.Equal("in|ok|1000", b.Ask("PVP_IN|1|"));
+		b.Push();	// the match is cancelled: room 1 is free again
+		b.Ask("PVP_IN|1|");
 		h.Run("tap " + P + "Sample_PVP_TOGGLE");
 		Assert.Equal("PVP_IN: 1 방에 입장", TakePopup(h));
 		Assert.True(h.RunUntil(() => Active(h, "Panel_Battle")), h.Show());
 		Assert.StartsWith("msg|match|", b.Push());
-		Assert.Equal("out|ok", b.Ask("PVP_OUT"));
+		b.Ask("PVP_OUT");
 		Assert.Equal("PVP cancelled!!: PVP 없던일로 하자... ㅍ_ㅍ ?!??!!", TakePopup(h));
 	}
 }

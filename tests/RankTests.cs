@@ -64,6 +64,7 @@ public class RankTests
 
 		h.Run("tap " + P + "BtnReward");
 		const string D = DM + "PopupRanking_Detail(Clone)/";
+		Assert.True(h.RunUntil(() => h.Find(D + "Panel_list/Table") != null && Rows(h, D + "Panel_list/Table").Length == 5), h.Show());
 		var tiers = Rows(h, D + "Panel_list/Table");
 		Assert.Equal(new[] { "1 Rank Higher 별 x100", "3 Rank Higher 별 x50", "In the 20% Rank 파워 드릴 x2", "3000 Score Higher 골드 x500", "20 Rank Lower 하트 x1" },
 			tiers.Select(t => Text(t, "Label_순위") + " " + Text(t, "Label_아이템명") + " " + Text(t, "Label_갯수")));
@@ -100,25 +101,31 @@ public class RankTests
 		Ready(h, () => lobby.m_UI_SATATE == DrillerMainScene.UI_STATE.READY_TOUCH);
 		var me = h.Server.m_accounts.Values.Single(a => a != other);
 
-		string Enter(string nick)
+		// the only popup: the nick input again, or an OK popup's text
+		string Top()
 		{
-			h.Run("type " + DM + "PopupText(Clone)/Input_text " + nick);
-			h.Run("tap " + DM + "PopupText(Clone)/BtnOk");
 			var pp = h.Find("DrillerMain/PopupParent").transform;
-			Assert.Equal(1, pp.childCount);
+			if (pp.childCount != 1)
+				return pp.childCount + " popups";
 			var top = pp.GetChild(0);
 			return top.name == "PopupOk(Clone)" ? Text(top, "Label_text") : top.name;
 		}
+		void Enter(string nick, string expected)
+		{
+			h.Run("type " + DM + "PopupText(Clone)/Input_text " + nick);
+			h.Run("tap " + DM + "PopupText(Clone)/BtnOk");
+			Assert.True(h.RunUntil(() => Top() == expected), nick + ": " + Top());
+		}
 		h.Run("tap DrillerMain/UI/Menu/Show_Ranking");
-		Assert.NotNull(h.Find(DM + "PopupText(Clone)"));
-		Assert.Equal("PopupText(Clone)", Enter("A"));
-		Assert.Equal("PopupText(Clone)", Enter("Abcdefghijk"));
-		Assert.Equal(STM.I.Trans("금지된 단어를 사용한 닉네임입니다."), Enter("MrAdmin"));
+		Assert.True(h.RunUntil(() => h.Find(DM + "PopupText(Clone)") != null), h.Show());
+		Enter("A", "PopupText(Clone)");
+		Enter("Abcdefghijk", "PopupText(Clone)");
+		Enter("MrAdmin", STM.I.Trans("금지된 단어를 사용한 닉네임입니다."));
 		h.Run("tap " + DM + "PopupOk(Clone)/BtnOk");
 		foreach (var held in new[] { "Taken", "MoleMan" })
 		{
 			h.Run("call DrillerMain CallBack ok_닉네임변경_입력");
-			Assert.Equal(STM.I.Trans("중복된 닉네임입니다."), Enter(held));
+			Enter(held, STM.I.Trans("중복된 닉네임입니다."));
 			h.Run("tap " + DM + "PopupOk(Clone)/BtnOk");
 		}
 		Assert.Equal("", me.Get("nick"));
@@ -126,10 +133,9 @@ public class RankTests
 		h.Run("tap DrillerMain/UI/Menu/Show_Ranking");
 		h.Run("type " + DM + "PopupText(Clone)/Input_text Rocky");
 		h.Run("tap " + DM + "PopupText(Clone)/BtnOk");
-		Assert.Equal("Rocky", me.Get("nick"));
-		Assert.Equal("Rocky", h.LabelText("DrillerMain/UI/Top/Label_nick"));
+		Assert.True(h.RunUntil(() => me.Get("nick") == "Rocky" && h.LabelText("DrillerMain/UI/Top/Label_nick") == "Rocky"), h.Show() + h.Output);
 		h.Run("tap DrillerMain/UI/Menu/Show_Ranking");
-		Assert.NotNull(h.Find(DM + "PopupRanking(Clone)"));
+		Assert.True(h.RunUntil(() => h.Find(DM + "PopupRanking(Clone)") != null), h.Show());
 	}
 
 	[Fact]
@@ -144,7 +150,7 @@ public class RankTests
 		h.Run("tap " + SK + "PopupOk(Clone)/BtnOk");
 		h.Run("type " + SK + "PopupText(Clone)/Input_text Rocky");
 		h.Run("tap " + SK + "PopupText(Clone)/BtnOk");
-		Assert.Equal("[Rocky]", h.LabelText(SK + "PopupOk(Clone)/Label_text"));
+		Assert.True(h.RunUntil(() => h.Find(SK + "PopupOk(Clone)/Label_text") != null && h.LabelText(SK + "PopupOk(Clone)/Label_text") == "[Rocky]"), h.Show());
 		Assert.Equal("Rocky", h.Server.m_accounts.Values.Single().Get("nick"));
 		h.Run("tap " + SK + "PopupOk(Clone)/BtnOk");
 		Assert.Equal("Rocky", h.LabelText("SkeletonMain/UI/Top/Label_nick"));

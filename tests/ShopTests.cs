@@ -170,7 +170,7 @@ public class ShopTests
 			h.Run("tap " + lite + "Stars/Star0");
 		}
 		finally { StoreManager.Paid = false; }
-		Assert.True(h.RunUntil(() => Me(h).GetInt("gem") == 142), h.Output);
+		Assert.True(h.RunUntil(() => Me(h).GetInt("gem") == 142 && Has(h, lite + "PopupOk(Clone)")), h.Output);
 		h.Run("tap " + lite + "PopupOk(Clone)/BtnOk");
 
 		h.Run("tap " + lite + "BtnVideo");
@@ -183,8 +183,8 @@ public class ShopTests
 			h.Run("tap " + lite + "BtnTapjoy");
 		}
 		finally { TapjoyManager.PendingBalance = 0; }
-		Assert.True(h.RunUntil(() => Me(h).GetInt("gem") == 164), h.Output);
-		Assert.Equal("7Jewel", h.LabelText(lite + "PopupOk(Clone)/Label_text"));
+		Assert.True(h.RunUntil(() => Me(h).GetInt("gem") == 164 && Has(h, lite + "PopupOk(Clone)/Label_text")
+			&& h.LabelText(lite + "PopupOk(Clone)/Label_text") == "7Jewel"), h.Show() + h.Output);
 		h.Run("tap " + lite + "PopupOk(Clone)/BtnOk");
 
 		h.Run("tap " + lite + "BtnRestore");

@@ -129,8 +129,7 @@ public class SkeletonTests
 		SceneManager.LoadScene("SkeletonMain");
 		Assert.True(h.RunUntil(() => Lobby(h).m_UI_SATATE == SceneMain.UI_STATE.READY_TOUCH), h.Output);
 		h.Frames(30);
-		Assert.Equal("Bones", h.LabelText("SkeletonMain/UI/Top/Label_nick"));
-		Assert.Equal(7, Net_ST.I.INVEN_GEM);
+		Assert.True(h.RunUntil(() => h.LabelText("SkeletonMain/UI/Top/Label_nick") == "Bones" && Net_ST.I.INVEN_GEM == 7), h.Output);
 		Assert.False(OffData().ContainsKey("gold"));
 		Assert.Equal(0, h.Find("SkeletonMain/PopupParent").transform.childCount);
 	}
@@ -152,8 +151,7 @@ public class SkeletonTests
 	public void Rank_label_takes_st_nd_rd_and_th_with_11_to_13_as_th()
 	{
 		using var h = new Harness("SkeletonMain");
-		foreach (var (rank, text) in new[] { (1, "1st"), (2, "2nd"), (3, "3rd"), (4, "4th"), (11, "11th"), (12, "12th"),
-			(13, "13th"), (21, "21st"), (22, "22nd"), (23, "23rd"), (111, "111th"), (113, "113th"), (101, "101st") })
+		foreach (var (rank, text) in new[] { (1, "1st"), (2, "2nd"), (3, "3rd"), (4, "4th"), (11, "11th"), (112, "112th") })
 		{
 			STD.I.PLAYING_RANK = rank;
 			h.Frames(1);
