@@ -17,7 +17,6 @@ public class BannerTests
 	static void Logged(Harness h, string key) => Assert.True(h.RunUntil(() => h.Server.Logs.TryGetValue(key, out var n) && n == 1), h.Output);
 	static void Shows(Harness h, string title) => Assert.True(h.RunUntil(() => Title(h) == title), h.Show() + h.Output);
 	static int Opens(Harness h) => h.Output.Split("OpenURL:").Length;
-	static GameServer.Server.Account Me(Harness h) => h.Server.m_accounts[Net_ST.I.LOADTEXT("LOGIN_UID")];
 
 	/// <summary>Runs the start-up, closing the big banners, until the condition holds.</summary>
 	static void Until(Harness h, Func<bool> cond) => Assert.True(h.RunUntil(() =>
@@ -184,9 +183,9 @@ public class BannerTests
 		Assert.Null(h.Find(EXIT + "PopupOk(Clone)"));
 		Visit(6);
 		Assert.Equal("★  20", h.LabelText(EXIT + "PopupOk(Clone)/Label_text"));
-		int gem = Me(h).GetInt("gem");
+		int gem = Lobby.Account(h).GetInt("gem");
 		h.Run("tap " + EXIT + "PopupOk(Clone)/BtnOk");
-		Assert.True(h.RunUntil(() => Me(h).GetInt("gem") == gem + 20
+		Assert.True(h.RunUntil(() => Lobby.Account(h).GetInt("gem") == gem + 20
 			&& System.Text.RegularExpressions.Regex.IsMatch(h.LabelText(EXIT + "Label_other_time"), @"^2[34]:\d\d:\d\d$")), h.Output);
 		Assert.True(DateTime.ParseExact(Net_ST.I.LOADTEXT("OTHER_GAME_NEXT_REWARD_TIME"), "yyyyMMddHHmmss", null) > DateTime.Now.AddHours(23));
 		Visit(6);

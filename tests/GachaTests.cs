@@ -11,13 +11,6 @@ public class GachaTests
 {
 	const string PP = "DrillerMain/PopupParent/";
 
-	static void Ready(Harness h)
-	{
-		var lobby = h.Get<DrillerMainScene>("DrillerMain");
-		Assert.True(h.TapThrough(() => lobby.m_UI_SATATE == DrillerMainScene.UI_STATE.READY_TOUCH), h.Show() + h.Output);
-		h.Frames(30);
-	}
-
 	static GameServer.Server.Account Me(Harness h) => h.Server.m_accounts.Values.Single();
 
 	static void Drain(IEnumerator e) { while (e.MoveNext()) { } }
@@ -51,7 +44,7 @@ public class GachaTests
 	public void Video_box_shows_the_odds_and_draws_for_100_points()
 	{
 		using var h = new Harness();
-		Ready(h);
+		Lobby.Ready(h, 30);
 		h.Run("tap DrillerMain/UI/Menu/Show_Gacha_Per");
 		const string G = PP + "PopupGacha(Clone)";
 		var gacha = h.Get<ScriptPopupGacha>(G);
@@ -93,7 +86,7 @@ public class GachaTests
 	public void Time_box_off_mobile_gives_50_gems()
 	{
 		using var h = new Harness();
-		Ready(h);
+		Lobby.Ready(h, 30);
 		h.Run("tap DrillerMain/UI/Menu/Show_Gacha_Time");
 		Assert.Contains("50", h.LabelText(PP + "PopupOk(Clone)/Label_text"));
 		Assert.True(h.RunUntil(() => h.LabelText("DrillerMain/UI/Top/MoneyPanel/Label_gem") == "50"));
@@ -105,7 +98,7 @@ public class GachaTests
 	public void Time_box_on_android_follows_the_reward_ad_and_spends_a_heart2()
 	{
 		using var h = new Harness(platform: RuntimePlatform.Android);
-		Ready(h);
+		Lobby.Ready(h, 30);
 		try
 		{
 			foreach (var (success, heart2Before, heart2, gem) in new[] { (true, 5, 4, 50), (false, 4, 4, 50), (true, 0, 0, 50) })
@@ -169,7 +162,7 @@ public class GachaTests
 	{
 		using (var h = new Harness())
 		{
-			Ready(h);
+			Lobby.Ready(h, 30);
 			Assert.True(h.RunUntil(() => Me(h).Get("last_week") != string.Empty));
 			AssertNextDrawTime(LastWeek());
 			Assert.Equal(LastWeek().ToString(), Me(h).Get("last_week"));
@@ -179,7 +172,7 @@ public class GachaTests
 		{
 			Drain(Net_ST.I.OFF_Save(new Dictionary<string, string> { { "last_week", DateTime.Now.AddMinutes(-1).Ticks.ToString() } }, null, false));
 			SceneManager.LoadScene("DrillerMain");
-			Ready(h);
+			Lobby.Ready(h, 30);
 			Assert.True(h.RunUntil(() => h.Find(PP + "PopupOk(Clone)") != null && Me(h).GetInt("gem") == 100), h.Output);
 			Assert.Equal(("Reward", "100 Star"), (h.LabelText(PP + "PopupOk(Clone)/Label_title"), h.LabelText(PP + "PopupOk(Clone)/Label_text")));
 			AssertNextDrawTime(LastWeek());

@@ -9,11 +9,11 @@ static class Lobby
 {
 	public static DrillerMainScene Scene(Harness h) => h.Get<DrillerMainScene>("DrillerMain");
 
-	/// <summary>Taps through the start-up popups until the lobby is ready.</summary>
-	public static DrillerMainScene Ready(Harness h)
+	/// <summary>Taps through the start-up popups until the lobby is ready, then lets it settle.</summary>
+	public static DrillerMainScene Ready(Harness h, int settleFrames = 10)
 	{
 		Assert.True(h.TapThrough(() => Scene(h).m_UI_SATATE == DrillerMainScene.UI_STATE.READY_TOUCH), h.Show() + h.Output);
-		h.Frames(10);
+		h.Frames(settleFrames);
 		return Scene(h);
 	}
 

@@ -12,13 +12,6 @@ public class MailTests
 	const string D = M + "/PopupMailDetail(Clone)";
 	const string C = PP + "PopupCoupon(Clone)";
 
-	static void Ready(Harness h)
-	{
-		var lobby = h.Get<DrillerMainScene>("DrillerMain");
-		Assert.True(h.TapThrough(() => lobby.m_UI_SATATE == DrillerMainScene.UI_STATE.READY_TOUCH), h.Show() + h.Output);
-		h.Frames(30);
-	}
-
 	static GameServer.Server.Account Me(Harness h) => h.Server.m_accounts.Values.Single();
 
 	static string[] Box(Harness h) => h.Server.Box(Me(h)).Select(m => m.m_title + (m.m_isNew ? "*" : "")).ToArray();
@@ -51,7 +44,7 @@ public class MailTests
 	public void Mailbox_lists_opens_receives_deletes_and_the_count_follows_the_server()
 	{
 		using var h = new Harness();
-		Ready(h);
+		Lobby.Ready(h, 30);
 		Assert.Equal("3", h.LabelText("DrillerMain/UI/Menu/Show_Mail/MailCount/Label"));
 		OpenMail(h);
 		const string T = M + "/Panel_list/Table/";
@@ -95,7 +88,7 @@ public class MailTests
 			h.Server.SendMail(Me(h), "G1", "Quartz", "m:hi", "hello", "");
 		SceneManager.LoadScene("DrillerMain");
 		h.Frames(1);
-		Ready(h);
+		Lobby.Ready(h, 30);
 		Assert.Equal("1", h.LabelText("DrillerMain/UI/Menu/Show_Mail/MailCount/Label"));
 	}
 
@@ -103,7 +96,7 @@ public class MailTests
 	public void Receiving_into_a_full_inventory_fails_and_keeps_the_mails()
 	{
 		using var h = new Harness();
-		Ready(h);
+		Lobby.Ready(h, 30);
 		lock (h.Server.m_lock)
 			Me(h).m_inven = Enumerable.Range(0, 20).Select(i => new[] { 104, 99 }).ToList();
 		OpenMail(h);
@@ -124,7 +117,7 @@ public class MailTests
 	public void A_good_coupon_code_is_sent_cleaned_and_its_items_arrive_as_a_mail()
 	{
 		using var h = new Harness();
-		Ready(h);
+		Lobby.Ready(h, 30);
 		h.Run("tap DrillerMain/UI/Menu/Show_Coupon");
 		Assert.True(h.RunUntil(() => h.Find(C) != null && h.Get<ScriptPopupCoupon>(C).m_UI_SATATE == ScriptPopupCoupon.UI_STATE.READY_TOUCH));
 		Assert.Equal(STM.I.Trans("쿠폰이 정상 등록 되었습니다.\n메일함을 확인하세요"), UseCoupon(h, "WELCOME|2026"));
@@ -136,7 +129,7 @@ public class MailTests
 	public void Coupon_failures_show_their_popups()
 	{
 		using var h = new Harness();
-		Ready(h);
+		Lobby.Ready(h, 30);
 		h.Run("tap DrillerMain/UI/Menu/Show_Coupon");
 		Assert.True(h.RunUntil(() => h.Find(C) != null && h.Get<ScriptPopupCoupon>(C).m_UI_SATATE == ScriptPopupCoupon.UI_STATE.READY_TOUCH));
 		Assert.Equal(STM.I.Trans("쿠폰 번호가 올바르지 않습니다."), UseCoupon(h, "NOPE"));
@@ -153,7 +146,7 @@ public class MailTests
 	public void Rank_mails_give_their_stars_at_ready_and_are_deleted()
 	{
 		using var h = new Harness();
-		Ready(h);
+		Lobby.Ready(h, 30);
 		var me = Me(h);
 		lock (h.Server.m_lock)
 		{
@@ -165,7 +158,7 @@ public class MailTests
 		int gem = Net_ST.I.INVEN_GEM;
 		SceneManager.LoadScene("DrillerMain");
 		h.Frames(1);
-		Ready(h);
+		Lobby.Ready(h, 30);
 		string star = STM.I.Trans("별");
 		string[] Texts() => GameObject.FindGameObjectWithTag("PopupParent").GetComponentsInChildren<ScriptPopupOk>()
 			.Select(p => p.m_textLabel.GetComponent<UILabel>().text).OrderBy(t => t).ToArray();

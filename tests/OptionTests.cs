@@ -12,9 +12,7 @@ public class OptionTests
 	static Harness Lobby(RuntimePlatform platform = RuntimePlatform.WindowsEditor, SystemLanguage lang = SystemLanguage.English)
 	{
 		var h = new Harness("DrillerMain", true, platform, lang);
-		var lobby = h.Get<DrillerMainScene>("DrillerMain");
-		Assert.True(h.TapThrough(() => lobby.m_UI_SATATE == DrillerMainScene.UI_STATE.READY_TOUCH), h.Show() + h.Output);
-		h.Frames(30);
+		global::Lobby.Ready(h, 30);
 		Assert.True(h.TapThrough(() => h.Find("DrillerMain/PopupParent").transform.childCount == 0), h.Show());
 		return h;
 	}

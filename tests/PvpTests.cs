@@ -55,8 +55,7 @@ public class PvpTests
 	static Harness Open()
 	{
 		var h = new Harness("DrillerMain");
-		var lobby = h.Get<DrillerMainScene>("DrillerMain");
-		Assert.True(h.TapThrough(() => lobby.m_UI_SATATE == DrillerMainScene.UI_STATE.READY_TOUCH), h.Show() + h.Output);
+		Lobby.Ready(h, 0);
 		h.Run("call DrillerMain Show_Test");
 		Assert.True(h.RunUntil(() => h.Find(P + "Sample_PVP_TOGGLE") != null), h.Show());
 		return h;

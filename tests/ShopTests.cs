@@ -9,8 +9,7 @@ public class ShopTests
 	static Harness Lobby(RuntimePlatform platform = RuntimePlatform.WindowsEditor)
 	{
 		var h = new Harness("DrillerMain", platform: platform);
-		var lobby = h.Get<DrillerMainScene>("DrillerMain");
-		Assert.True(h.TapThrough(() => lobby.m_UI_SATATE == DrillerMainScene.UI_STATE.READY_TOUCH), h.Show() + h.Output);
+		global::Lobby.Ready(h, 0);
 		return h;
 	}
 
