@@ -24,8 +24,6 @@ public static class B
 		return go;
 	}
 
-	public static T Add<T>(GameObject go) where T : Component => go.AddComponent<T>();
-
 	public static UILabel Label(GameObject parent, string name, string text = "")
 	{
 		var l = Obj(parent, name).AddComponent<UILabel>();

@@ -96,13 +96,13 @@ public static class Prefabs
 		EventDelegate.Add(shadow.GetComponent<UIEventTrigger>().onClick, Ed(s, "Close"));
 		s.FbNativeAd = Obj(root, "FbNativeAd").AddComponent<FbNativeAdTarget>();
 		s.m_item_panel = Table(root, "Panel_list", out s.m_item_table);
-		EventDelegate.Add(Add<UIEventTrigger>(s.m_item_panel).onPress, Ed(s, "Press_URL"));
+		EventDelegate.Add(s.m_item_panel.AddComponent<UIEventTrigger>().onPress, Ed(s, "Press_URL"));
 		s.m_item_rowObj = Row(s.m_item_table, "Item_0", s, "Click_URL", "poster");
-		Add<UICenterOnChild>(s.m_item_rowObj).enabled = false;
+		s.m_item_rowObj.AddComponent<UICenterOnChild>().enabled = false;
 		s.m_3_item_panel = Table(root, "Panel_list3", out s.m_3_item_table);
 		s.m_3_item_rowObj = Row(s.m_3_item_table, "Item_0", s, "Click_URL", "poster");
 		s.m_3_item_scroll = Sprite(root, "Scroll_list3").gameObject;
-		s.m_other_star = Add<AF_SPRITE_ANI>(Sprite(root, "Sprite_other_star").gameObject);
+		s.m_other_star = Sprite(root, "Sprite_other_star").gameObject.AddComponent<AF_SPRITE_ANI>();
 		s.m_other_time = Label(root, "Label_other_time");
 		Btn(root, "BtnOurCompany", s, "Click_OUR_COMPANY", true);
 		return root;

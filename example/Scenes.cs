@@ -67,9 +67,9 @@ public static class Scenes
 
 		var menu = Obj(ui, "Menu");
 		Buttons(menu, s, buttons);
-		Guard(menu.transform.Find("Show_Shop").gameObject);
-		Guard(menu.transform.Find("Show_Ranking").gameObject);
-		Sprite(menu.transform.Find("Show_Mail").gameObject, "MailCount", "badge", false);
+		Guard(Find(menu, "Show_Shop"));
+		Guard(Find(menu, "Show_Ranking"));
+		Sprite(Find(menu, "Show_Mail"), "MailCount", "badge", false);
 		Label(Find(menu, "Show_Mail/MailCount"), "Label", "0");
 		// the reward boxes loop their animation from 40009, as the scene sets them
 		Set(s, "m_RewardBox_Time", Prefabs.Ani(Btn(menu, "Show_Gacha_Time", s, "Show_Gacha_Time"), 40009, loop: true));
