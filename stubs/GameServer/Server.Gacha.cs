@@ -29,7 +29,7 @@ namespace GameServer
 				JsonArray _list = GachaList(t[0]);
 				int _roll = m_gachaRandom.Next(_list.Sum(_e => (int)_e[1]));
 				JsonNode _prize = _list.First(_e => (_roll -= (int)_e[1]) < 0);
-				Gacha_Give(_me, (string)_prize[0]);
+				if (!GiveItems(_me, (string)_prize[0])) throw new Fail("SERVER_MSG_NOT_ENOUGH_VAL");
 				return (string)_prize[2] + "|" + _me.GetInt("gem");
 			};
 			m_onLogin.Add(_a =>
@@ -38,15 +38,6 @@ namespace GameServer
 				if (_last.Substring(0, 10) != Now().Substring(0, 10))
 					_a.m_values["login_reward"] = ((_a.GetInt("login_reward") + 1) % Data["login_goods"].AsArray().Count).ToString();
 			});
-		}
-
-		// 돈(0 골드, 1 별, 2 하트)은 계정 값에, 나머지는 인벤 칸에. 칸이 모자라면 아무것도 넣지 않는다
-		private void Gacha_Give(Account _a, string _items)
-		{
-			string[] _money = { "gold", "gem", "heart" };
-			int[][] _list = _items.Split(',').Select(_x => _x.Split(':').Select(int.Parse).ToArray()).ToArray();
-			if (!AddItems(_a, _list.Where(_i => _i[0] >= _money.Length))) throw new Fail("SERVER_MSG_NOT_ENOUGH_VAL");
-			foreach (int[] _i in _list.Where(_i => _i[0] < _money.Length)) _a.m_values[_money[_i[0]]] = (_a.GetInt(_money[_i[0]]) + _i[1]).ToString();
 		}
 
 		private JsonArray GachaList(string _type)

@@ -20,6 +20,8 @@ namespace GameServer
 		}
 
 		static readonly string[] s_money = { "gem", "gold", "heart" };
+		// 아이템 표의 돈 행: 0 gold, 1 gem, 2 heart
+		static readonly string[] s_moneyById = { "gold", "gem", "heart" };
 
 		JsonObject Inven { get { return Data["inven"].AsObject(); } }
 
@@ -51,6 +53,15 @@ namespace GameServer
 			}
 			if (_slots.Count > (int)Inven["max"]) return false;
 			_a.m_inven = _slots;
+			return true;
+		}
+
+		/// <summary> "id:count,..." 를 준다: 돈(0 gold, 1 gem, 2 heart)은 계정 값에, 나머지는 인벤에. 인벤이 모자라면 아무것도 주지 않고 false </summary>
+		bool GiveItems(Account _a, string _items)
+		{
+			int[][] _list = _items.Split(',').Select(_x => _x.Split(':').Select(int.Parse).ToArray()).ToArray();
+			if (!AddItems(_a, _list.Where(_i => _i[0] >= s_moneyById.Length))) return false;
+			foreach (int[] _i in _list.Where(_i => _i[0] < s_moneyById.Length)) _a.m_values[s_moneyById[_i[0]]] = (_a.GetInt(s_moneyById[_i[0]]) + _i[1]).ToString();
 			return true;
 		}
 

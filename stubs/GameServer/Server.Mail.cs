@@ -77,7 +77,7 @@ namespace GameServer
 				Account _me = NeedLogin(c);
 				List<Mail> _new = Box(_me).Where(_m => _m.m_isNew && t.Contains(_m.m_id.ToString())).ToList();
 				string _items = string.Join(",", _new.Select(_m => _m.m_items).Where(_i => _i != string.Empty)).Replace("gem:", "1:");
-				if (_items != string.Empty && !Mail_Give(_me, _items)) return "fail";
+				if (_items != string.Empty && !GiveItems(_me, _items)) return "fail";
 				foreach (Mail _m in _new) _m.m_isNew = false;
 				return "ok";
 			};
@@ -102,19 +102,6 @@ namespace GameServer
 				return "success";
 			};
 			m_onLogin.Add(RankReward);
-		}
-
-		// 돈(0 gold, 1 gem, 2 heart)은 계정 값에, 나머지는 인벤에: 인벤이 모자라면 아무것도 넣지 않고 false
-		private bool Mail_Give(Account _a, string _items)
-		{
-			List<int[]> _list = _items.Split(',').Select(_x => _x.Split(':').Select(int.Parse).ToArray()).ToList();
-			if (!AddItems(_a, _list.Where(_i => _i[0] > 2))) return false;
-			foreach (int[] _i in _list.Where(_i => _i[0] <= 2))
-			{
-				string _key = new[] { "gold", "gem", "heart" }[_i[0]];
-				_a.m_values[_key] = (_a.GetInt(_key) + _i[1]).ToString();
-			}
-			return true;
 		}
 
 		// 지난 로그인 뒤에 주간 순위가 초기화되었으면 그 순위의 보상 메일
