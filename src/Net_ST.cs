@@ -14,7 +14,8 @@
  *
  * The text store (LOADTEXT/SAVETEXT) lives in PlayerPrefs. The player's data (OFF_Load/OFF_Save) is
  * kept there under OFF_DATA and, when online, in the account's values on the server.
- * Area files (Net_ST.Mail.cs, ...) add their requests and may fill m_onReceive in their Init_*.
+ * Area files (Net_ST.Mail.cs, ...) add their requests; those whose replies change Net_ST's state fill
+ * m_onReceive in their Init_* (Init_Inven, Init_Gacha).
  */
 using System;
 using System.Collections;
@@ -97,19 +98,13 @@ public partial class Net_ST
 	private volatile bool m_isExit;
 	private AutoResetEvent m_wake = new AutoResetEvent(false);
 
-	partial void Init_Mail();
 	partial void Init_Inven();
-	partial void Init_Rank();
 	partial void Init_Gacha();
-	partial void Init_Pvp();
 
 	private Net_ST()
 	{
-		Init_Mail();
 		Init_Inven();
-		Init_Rank();
 		Init_Gacha();
-		Init_Pvp();
 	}
 
 	#region 연결
