@@ -21,7 +21,7 @@ public static class Commands
 	public static bool Quit;
 
 	public const string Help = "commands: frames N | tap PATH | call PATH METHOD [ARG] | type PATH TEXT | toggle PATH on|off"
-		+ " | slide PATH VALUE | back | pause | resume | open PREFAB | show [PATH] | alert TEXT | quit";
+		+ " | slide PATH VALUE | back | pause | resume | open PREFAB | show [PATH] | alert TEXT | tapjoy N | quit";
 
 	public static void Step(int n)
 	{
@@ -48,7 +48,7 @@ public static class Commands
 		case "show": Console.Write(Show(rest.Length == 0 ? null : Need(rest))); return;
 		case "quit": Quit = true; return;
 		case "help": Console.WriteLine(Help); return;
-		case "tap": Need(rest).SendMessage("OnClick"); break;
+		case "tap": Tap(Need(rest)); break;
 		case "call": Call(Need(t[0]), t[1], t.Count > 2 ? t[2] : null); break;
 		case "type": Need(t[0]).GetComponent<UIInput>().value = AfterFirst(rest); break;
 		case "toggle": Need(t[0]).GetComponent<UIToggle>().value = t[1] == "on"; break;
@@ -58,6 +58,7 @@ public static class Commands
 		case "resume": Host.SetPaused(false); break;
 		case "open": Open(rest); break;
 		case "alert": (Server ?? throw new InvalidOperationException("the server runs in its own console: type alert there")).Alert(rest); break;
+		case "tapjoy": TapjoyManager.PendingBalance = int.Parse(rest); break;
 		default: throw new ArgumentException("unknown command '" + cmd + "'; " + Help);
 		}
 		Step(FramesAfter);
@@ -105,7 +106,15 @@ public static class Commands
 		return null;
 	}
 
-	static GameObject Need(string path) => Find(path) ?? throw new ArgumentException("no object at " + path);
+	static GameObject Need(string path) => Find(path.Trim('"')) ?? throw new ArgumentException("no object at " + path);
+
+	/// <summary>A touch: the press and the release, then the click.</summary>
+	static void Tap(GameObject go)
+	{
+		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+		go.SendMessage("OnClick");
+	}
 
 	/// <summary>Runs METHOD on the object's components as a bound button (or SendMessage) would; the
 	/// argument is the object at ARG when one is there, else the text itself.</summary>

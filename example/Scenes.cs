@@ -145,7 +145,7 @@ public static class Scenes
 		pvp.m_Text_Elo_enemy = Label(p, "Label_elo_enemy").gameObject;
 		pvp.m_Text_Nick_enemy = Label(p, "Label_nick_enemy").gameObject;
 		pvp.m_Text_MoreInfo_enemy = Label(p, "Label_moreinfo_enemy").gameObject;
-		pvp.m_Ani_Emotion = Sprite(p, "Ani_emotion").gameObject;
+		pvp.m_Ani_Emotion = Sprite(p, "Ani_emotion", "", false).gameObject;
 		pvp.m_Ani_Emotion.AddComponent<AF_SPRITE_ANI>();
 		Guard(Btn(p, "Sample_PVP_TOGGLE", pvp, "Sample_PVP_TOGGLE"));
 		pvp.m_Panel_Battle = Obj(p, "Panel_Battle", false);

@@ -4,6 +4,7 @@
  */
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 public enum PublisherType
 {
@@ -31,6 +32,7 @@ public static class G
 		Store = new StoreManager();
 		TapjoyManager = new TapjoyManager();
 		TapjoyManager.SpendCurrency += e => EventSystem.Raise(e);
+		STD.I.m_skeleton_json = Resources.Load<TextAsset>("skeleton").text;
 	}
 }
 

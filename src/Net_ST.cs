@@ -400,6 +400,10 @@ public partial class Net_ST
 		case MSG_TYPE.INVEN_MONEY:
 			int.TryParse(_msg.NextToken(), out INVEN_GEM);
 			break;
+		case MSG_TYPE.MAIL_READ:
+			// 받은 첨부가 별일 수 있으니 돈을 다시 묻는다
+			if (_msg.NextToken() == "ok") Call_InvenMoney(null);
+			break;
 		case MSG_TYPE.OFF_LOAD:
 			int _count = int.Parse(_msg.NextToken());
 			for (int i = 0; i < _count; i++) Set_OffValue(_msg.NextToken(), _msg.NextToken());

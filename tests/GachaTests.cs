@@ -87,10 +87,11 @@ public class GachaTests
 	{
 		using var h = new Harness();
 		Lobby.Ready(h, 30);
+		int gem = Me(h).GetInt("gem");
 		h.Run("tap DrillerMain/UI/Menu/Show_Gacha_Time");
 		Assert.Contains("50", h.LabelText(PP + "PopupOk(Clone)/Label_text"));
-		Assert.True(h.RunUntil(() => h.LabelText("DrillerMain/UI/Top/MoneyPanel/Label_gem") == "50"));
-		Assert.Equal(50, Me(h).GetInt("gem"));
+		Assert.True(h.RunUntil(() => h.LabelText("DrillerMain/UI/Top/MoneyPanel/Label_gem") == (gem + 50).ToString()));
+		Assert.Equal(gem + 50, Me(h).GetInt("gem"));
 		Assert.Equal(5, Me(h).GetInt("heart2"));
 	}
 
@@ -99,6 +100,7 @@ public class GachaTests
 	{
 		using var h = new Harness(platform: RuntimePlatform.Android);
 		Lobby.Ready(h, 30);
+		Me(h).m_values["gem"] = "0";
 		try
 		{
 			foreach (var (success, heart2Before, heart2, gem) in new[] { (true, 5, 4, 50), (false, 4, 4, 50), (true, 0, 0, 50) })
@@ -135,6 +137,7 @@ public class GachaTests
 		Assert.True(h.RunUntil(() => att.m_check.activeSelf && att.m_UI_SATATE == ScriptPopupAttendance.UI_STATE.READY_TOUCH));
 
 		Assert.Equal("2", a.Get("login_reward"));
+		Assert.Equal(300, a.GetInt("gem"));	// day 2's goods, 1:300
 		Assert.Equal(2, STD.I.m_attendanceCount);
 		Transform Day(int i) => att.m_panel.transform.Find("Day" + i);
 		Assert.Equal(new[] { true, true, false, false }, Enumerable.Range(0, 4).Select(i => Day(i).Find("Sprite check").gameObject.activeSelf));
@@ -173,7 +176,7 @@ public class GachaTests
 			Drain(Net_ST.I.OFF_Save(new Dictionary<string, string> { { "last_week", DateTime.Now.AddMinutes(-1).Ticks.ToString() } }, null, false));
 			SceneManager.LoadScene("DrillerMain");
 			Lobby.Ready(h, 30);
-			Assert.True(h.RunUntil(() => h.Find(PP + "PopupOk(Clone)") != null && Me(h).GetInt("gem") == 100), h.Output);
+			Assert.True(h.RunUntil(() => h.Find(PP + "PopupOk(Clone)") != null && Me(h).GetInt("gem") == 200), h.Output);	// the first day's 100 and the reward's
 			Assert.Equal(("Reward", "100 Star"), (h.LabelText(PP + "PopupOk(Clone)/Label_title"), h.LabelText(PP + "PopupOk(Clone)/Label_text")));
 			AssertNextDrawTime(LastWeek());
 		}

@@ -41,6 +41,7 @@ public class LobbyTests
 			Assert.Contains("CallBack: " + shown, h.Output);
 		var me = Lobby.Account(h);
 		Assert.Single(h.Server.m_accounts);
+		Assert.Equal("100", h.LabelText("DrillerMain/UI/Top/MoneyPanel/Label_gem"));	// the first day's attendance, 1:100
 		Assert.Equal(h.Server.m_newMailCount(me).ToString(), h.LabelText("DrillerMain/UI/Menu/Show_Mail/MailCount/Label"));
 		h.Run("call DrillerMain CallBack ok_닉네임변경_요청|Miner");
 		Assert.True(h.RunUntil(() => me.Get("nick") == "Miner"), h.Output);
@@ -97,13 +98,14 @@ public class LobbyTests
 	{
 		using var h = new Harness();
 		Lobby.Ready(h);
+		string saved = h.LabelText("DrillerMain/UI/Top/MoneyPanel/Label_gem");
 		var old = h.Server;
 		old.Stop();
 		Lobby.Account(h).m_values["gem"] = "70";
 		Lobby.Restart(h);
 		Lobby.Ready(h);
 		Assert.False(Net_ST.I.IsConnect());
-		Assert.Equal("0", h.LabelText("DrillerMain/UI/Top/MoneyPanel/Label_gem"));
+		Assert.Equal(saved, h.LabelText("DrillerMain/UI/Top/MoneyPanel/Label_gem"));
 		h.StartServer().m_accounts = old.m_accounts;
 		Assert.True(h.RunUntil(() => h.LabelText("DrillerMain/UI/Top/MoneyPanel/Label_gem") == "70"), h.Output);
 	}

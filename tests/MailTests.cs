@@ -84,6 +84,8 @@ public class MailTests
 		Assert.Null(h.Find(T + "Item_0"));
 
 		h.Run("tap " + M + "/BtnClose");
+		// the stars received show on the lobby's label
+		Assert.True(h.RunUntil(() => h.Find(M) == null && h.LabelText("DrillerMain/UI/Top/MoneyPanel/Label_gem") == (gem + 100).ToString()), h.Show());
 		lock (h.Server.m_lock)
 			h.Server.SendMail(Me(h), "G1", "Quartz", "m:hi", "hello", "");
 		SceneManager.LoadScene("DrillerMain");
@@ -99,11 +101,12 @@ public class MailTests
 		Lobby.Ready(h, 30);
 		lock (h.Server.m_lock)
 			Me(h).m_inven = Enumerable.Range(0, 20).Select(i => new[] { 104, 99 }).ToList();
+		int gem = Me(h).GetInt("gem");
 		OpenMail(h);
 		h.Run("tap " + M + "/BtnReceiveAll");
 		Assert.Equal(STM.I.Trans("인벤내 공간이 부족합니다."), Ok(h, M));
 		Assert.Equal(new[] { "i:가입 선물*", "m:안녕하세요*", "v:방문*" }, Box(h));
-		Assert.Equal(0, Me(h).GetInt("gem"));
+		Assert.Equal(gem, Me(h).GetInt("gem"));
 	}
 
 	static string UseCoupon(Harness h, string code)

@@ -86,6 +86,7 @@ public class ShopTests
 		Assert.Equal("4", h.LabelText(drill + "Sprite_보유백판/Label_개수"));
 		Assert.Equal(50, Me(h).GetInt("gold"));
 
+		SetMoney(h, "gem", 0);
 		h.Run("tap " + shop + "Panel_shop0/Table/Item_미사일");
 		h.Run("tap " + shop + "PopupOk(Clone)/BtnOk");
 		Assert.True(h.RunUntil(() => Has(h, shop + "PopupOk(Clone)")), h.Show());

@@ -12,11 +12,11 @@ public class SkeletonTests
 
 	static SceneMain Lobby(Harness h) => h.Get<SceneMain>("SkeletonMain");
 
-	/// <summary>Waits for READY_TOUCH and the nick question that a lobby without a nick asks.</summary>
+	/// <summary>Taps through the start-up popups to READY_TOUCH, then waits for the nick question that a lobby without a nick asks.</summary>
 	static void Ready(Harness h)
 	{
-		Assert.True(h.RunUntil(() => h.Find("SkeletonMain") != null && Lobby(h).m_UI_SATATE == SceneMain.UI_STATE.READY_TOUCH
-			&& h.Find(P + "PopupOk(Clone)") != null), h.Show() + h.Output);
+		Assert.True(h.TapThrough(() => h.Find("SkeletonMain") != null && Lobby(h).m_UI_SATATE == SceneMain.UI_STATE.READY_TOUCH), h.Show() + h.Output);
+		Assert.True(h.RunUntil(() => h.Find(P + "PopupOk(Clone)") != null), h.Show() + h.Output);
 	}
 
 	/// <summary>Taps a popup's button once the popup has faded in.</summary>
@@ -86,6 +86,22 @@ public class SkeletonTests
 	}
 
 	[Fact]
+	public void First_run_shows_the_big_banner_then_after_the_login_other_games_and_attendance_then_is_ready()
+	{
+		using var h = new Harness("SkeletonMain");
+		foreach (var (popup, state) in new[] { ("PopupBannerBig", SceneMain.UI_STATE.CHECK_NOTICE),
+			("PopupExit", SceneMain.UI_STATE.CHECK_OTHRTGAME), ("PopupAttendance", SceneMain.UI_STATE.CHECK_ATTENDANCE) })
+		{
+			Assert.True(h.RunUntil(() => h.Find(P + popup + "(Clone)") != null), h.Show() + h.Output);
+			Assert.Equal(state, Lobby(h).m_UI_SATATE);
+			Assert.Equal(state != SceneMain.UI_STATE.CHECK_NOTICE, h.Server.m_clients.Any(c => c.m_account != null));
+			Assert.True(h.TapThrough(() => h.Find(P + popup + "(Clone)") == null), h.Show());
+		}
+		Assert.True(h.RunUntil(() => Lobby(h).m_UI_SATATE == SceneMain.UI_STATE.READY_TOUCH), h.Show());
+		Assert.DoesNotContain("skeleton_json", h.Output);
+	}
+
+	[Fact]
 	public void Tutorial_shows_the_first_time_then_the_eye_catch_moves_to_the_guide_scene_and_later_at_once()
 	{
 		using var h = new Harness("SkeletonMain");
@@ -127,7 +143,7 @@ public class SkeletonTests
 		using var h = new Harness(null);
 		Net_ST.I.SAVETEXT("OFF_DATA", "{\"nick\":\"Bones\",\"gem\":\"7\"}");
 		SceneManager.LoadScene("SkeletonMain");
-		Assert.True(h.RunUntil(() => Lobby(h).m_UI_SATATE == SceneMain.UI_STATE.READY_TOUCH), h.Output);
+		Assert.True(h.TapThrough(() => Lobby(h).m_UI_SATATE == SceneMain.UI_STATE.READY_TOUCH), h.Output);
 		h.Frames(30);
 		Assert.True(h.RunUntil(() => h.LabelText("SkeletonMain/UI/Top/Label_nick") == "Bones" && Net_ST.I.INVEN_GEM == 7), h.Output);
 		Assert.False(OffData().ContainsKey("gold"));
@@ -176,16 +192,16 @@ public class SkeletonTests
 		using var h = new Harness("SkeletonMain");
 		Clear(h);
 		var me = Me(h);
-		int heart2 = me.GetInt("heart2");
+		int heart2 = me.GetInt("heart2"), gem = me.GetInt("gem");
 		h.Run("tap " + M + "Show_Gacha_Time");
-		Assert.True(h.RunUntil(() => h.LabelText("SkeletonMain/UI/Top/MoneyPanel/Label_gem") == "50"), h.Show() + h.Output);
-		Assert.Equal((heart2 - 1, 50), (me.GetInt("heart2"), me.GetInt("gem")));
+		Assert.True(h.RunUntil(() => h.LabelText("SkeletonMain/UI/Top/MoneyPanel/Label_gem") == (gem + 50).ToString()), h.Show() + h.Output);
+		Assert.Equal((heart2 - 1, gem + 50), (me.GetInt("heart2"), me.GetInt("gem")));
 		Assert.Null(h.Find("SkeletonMain/PopupLoading(Clone)"));
 
 		me.m_values["heart2"] = "0";
 		h.Run("tap " + M + "Show_Gacha_Time");
 		Assert.True(h.RunUntil(() => h.Find("SkeletonMain/PopupOk(Clone)") != null), h.Show());
-		Assert.Equal(50, me.GetInt("gem"));
+		Assert.Equal(gem + 50, me.GetInt("gem"));
 	}
 
 	[Fact]

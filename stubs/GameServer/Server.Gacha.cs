@@ -3,7 +3,8 @@
  * list of [items "id:amount,...", whole-number weight, result text]. GACHA_MSG replies the list
  * (count, then items|weight per entry); GACHA draws one entry by weight, puts its items in the
  * inventory and replies its result text and the player's gem count. The first login of a day
- * advances login_reward, the attendance slot, round the login_goods slots.
+ * advances login_reward, the attendance slot, round the login_goods slots, and gives that slot's
+ * goods (an account's first login gives the first slot's).
  */
 using System;
 using System.Linq;
@@ -35,8 +36,13 @@ namespace GameServer
 			m_onLogin.Add(_a =>
 			{
 				string _last = string.IsNullOrEmpty(_a.m_lastLogin) ? _a.m_joinDate : _a.m_lastLogin;
-				if (_last.Substring(0, 10) != Now().Substring(0, 10))
-					_a.m_values["login_reward"] = ((_a.GetInt("login_reward") + 1) % Data["login_goods"].AsArray().Count).ToString();
+				JsonArray _goods = Data["login_goods"].AsArray();
+				bool _isNewDay = _last.Substring(0, 10) != Now().Substring(0, 10);
+				if (_isNewDay)
+					_a.m_values["login_reward"] = ((_a.GetInt("login_reward") + 1) % _goods.Count).ToString();
+				// 그날 출석한 칸(첫 로그인이면 첫 칸)의 상품
+				if (_isNewDay || string.IsNullOrEmpty(_a.m_lastLogin))
+					GiveItems(_a, (string)_goods[_a.GetInt("login_reward")][1]);
 			});
 		}
 

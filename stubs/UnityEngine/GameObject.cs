@@ -76,13 +76,14 @@ namespace UnityEngine
 
 		// Calls the method on every MonoBehaviour of an active object that has it.
 		public void SendMessage(string methodName) { SendMessage(methodName, null); }
-		public void SendMessage(string methodName, object value)
+		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool found = false;
 			if (activeInHierarchy)
 				foreach (Component c in m_components.ToArray())
 					if (c is MonoBehaviour mb && !mb.m_destroyed) found |= Host.Call(mb, methodName, true, value);
-			if (!found) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+			if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 
 		public static GameObject Find(string name)
@@ -101,6 +102,8 @@ namespace UnityEngine
 		}
 		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 	}
+
+	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 
 	public class Component : Object
 	{
