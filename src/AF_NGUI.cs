@@ -1,5 +1,6 @@
 /*
- * NGUI 위젯이 아닌 내용물(파티클, 스프라이트 애니 등)을 NGUI 깊이 순서에 넣는 표시.
+ * Marks content that is not an NGUI widget (particles, sprite animations, ...) with a place in
+ * NGUI's depth order.
  */
 using UnityEngine;
 

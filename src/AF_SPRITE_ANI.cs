@@ -1,8 +1,9 @@
 /*
- * 스프라이트 애니메이션. 애니는 아래 표(번호, 이름, 묶음, 프레임 수)에 있고, 번호나 이름이나 ANI_NAME으로 튼다.
- * 프레임마다 같은 오브젝트의 UISprite 이름을 "애니이름_프레임"으로 바꾸고 m_Color를 칠한다.
- * 루프가 아니면 마지막 프레임에서 멈추고 m_isPause가 켜진다. 재생 중인 애니가 없을 때도 m_isPause다.
- * m_startID가 있으면 Awake에서 튼다. Get_AniNAMEs는 m_aniGroup 묶음의 이름들(튜토리얼 페이지 등).
+ * Sprite animation. The animations are in the table below (id, name, group, frame count) and are
+ * started by id, by name or by ANI_NAME. Each frame sets the UISprite on the same object to
+ * "name_frame" and tints it with m_Color. A non-looping animation stops on its last frame and sets
+ * m_isPause, which is also set while nothing plays. m_startID, when set, starts in Awake.
+ * Get_AniNAMEs gives the names in group m_aniGroup (the tutorial pages, ...).
  */
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,6 @@
 /*
- * 프레임워크의 리소스 관리자. 씬이 끝날 때 읽어 둔 테이블을 놓아 준다 (다음에 쓸 때 다시 읽는다).
+ * The framework's resource manager. When a scene ends it releases the tables read so far; they are
+ * read again on their next use.
  */
 public class AF_STM
 {

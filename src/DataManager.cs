@@ -1,6 +1,6 @@
 /*
- * 저장 데이터 도우미: 보석을 오프라인/서버 저장소(Net_ST.OFF_Load/OFF_Save)와 주고받고,
- * 드래그 감응도를 PlayerPrefs에 둔다.
+ * Saved-data helper: loads and saves the gems through the offline and server store
+ * (Net_ST.OFF_Load/OFF_Save), and keeps the drag sensitivity in PlayerPrefs.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -24,12 +24,11 @@ public class DataManager : Singleton<DataManager>
 		});
 	}
 
-	// _isWait면 저장이 끝날 때까지 기다리고, 아니면 이 오브젝트에서 따로 저장한다.
+	// 저장이 끝날 때까지 기다린다 (부르는 쪽은 모두 _isWait 를 참으로 준다).
 	public IEnumerator SaveGem(bool _isWait)
 	{
 		Dictionary<string, string> _data = new Dictionary<string, string>();
 		_data.Add("gem", Net_ST.I.INVEN_GEM.ToString());
-		if (_isWait) yield return Net_ST.I.OFF_Save(_data);
-		else StartCoroutine(Net_ST.I.OFF_Save(_data));
+		yield return Net_ST.I.OFF_Save(_data);
 	}
 }

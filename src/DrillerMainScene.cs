@@ -319,7 +319,7 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
                 SceneManager.LoadScene("CiScene");
                 return;
             case "ok_탈퇴한다":
-                this.Make_Popup(this.m_PopupLeaveAccount, true); // 예/아니오 팝업이 아직 닫히는 중이다
+                this.Make_Popup(this.m_PopupLeaveAccount, true);
                 return;
             case "ok_문의한다":
                 return;

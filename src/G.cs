@@ -1,6 +1,7 @@
 /*
- * 게임 전역: 서비스(광고, 플랫폼, 상점, 탭조이) 객체, 빌드 설정, 이벤트 시스템.
- * Init은 서비스를 한 번만 만들고, 탭조이의 재화 소모를 이벤트 시스템으로 넘긴다.
+ * Game globals: the service objects (ads, platform, store, Tapjoy), the build settings and the event
+ * system. Init creates the services once, passes Tapjoy's currency spending on to the event system,
+ * and reads the sample lobby's start-up settings (Resources/skeleton.json) into STD.
  */
 using System;
 using System.Collections.Generic;
@@ -41,9 +42,9 @@ public class BuildSettings
 	public PublisherType PublisherType = PublisherType.Lanlarel;
 	public int ApkVersion_GOOGLE = 1;
 	public int ApkVersion_APPLE = 1;
-	public string UrlEncodedProductName = "Drill%20Crush";
-	public string ShareLink = "https://play.google.com/store/apps/details?id=com.example.drillcrush";
-	public string PatchUrl_GOOGLE = "market://details?id=com.example.drillcrush";
+	public string UrlEncodedProductName = "Sample%20Game";
+	public string ShareLink = "https://play.google.com/store/apps/details?id=com.example.game";
+	public string PatchUrl_GOOGLE = "market://details?id=com.example.game";
 	public string PatchUrl_APPLE = "itms-apps://itunes.apple.com/app/id000000000";
 	public string LinkUrl_OUR_COMPANY = "https://www.example.com/games";
 	public string LinkUrl_Media_FACEBOOK = "https://www.facebook.com/ExampleGameStudio/";

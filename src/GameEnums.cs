@@ -1,5 +1,5 @@
 /*
- * 여러 스크립트가 함께 쓰는 열거형.
+ * Enums shared by several scripts.
  */
 
 // 한 번만 보여줄 창의 상태

@@ -1,6 +1,7 @@
 /*
- * 게임 진행 도우미: 팝업 부모 찾기, 일시정지(잡고 있는 PauseObject가 있으면 Time.timeScale 0),
- * 별(= 보석, Net_ST.I.INVEN_GEM) 얻기와 저장, 옵션을 따르는 배경음.
+ * Game helper: finds the popup parent, pauses (Time.timeScale is 0 while any PauseObject is held),
+ * gives and saves stars (the gems, Net_ST.I.INVEN_GEM), and plays the background music as the
+ * option says.
  */
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,5 @@
 /*
- * 닉네임 금지어 검사. 금지어는 Resources/Table/badname.txt (한 줄에 하나).
+ * Banned-word check for nicknames. The words are in Resources/Table/badname.txt, one a line.
  */
 using System;
 using UnityEngine;
@@ -14,12 +14,13 @@ public static class NickNameChecker
 		if (s_words == null)
 		{
 			TextAsset _asset = Resources.Load<TextAsset>("Table/badname");
-			s_words = _asset == null ? new string[0] : _asset.text.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+			s_words = _asset == null ? new string[0] : _asset.text.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
 		}
 		string _text = _name.Replace(" ", string.Empty).ToLower();
-		foreach (string _word in s_words)
+		foreach (string _line in s_words)
 		{
-			if (_text.Contains(_word.ToLower())) return true;
+			string _word = _line.Trim().ToLower();
+			if (_word.Length > 0 && _text.Contains(_word)) return true;
 		}
 		return false;
 	}

@@ -1,7 +1,8 @@
 /*
- * 프레임워크의 팝업, 번역, 테이블 도우미. 팝업은 Resources의 프리팹(POPUP_PATH + 이름)을 부모 아래에
- * 복제해서 만든다. 테이블은 Resources/Table/이름.json(행마다 문자열 배열)을 한 번 읽어 둔다.
- * 뒤로가기는 팝업 부모(태그 PopupParent)의 맨 위 팝업에게만, 키가 올라온 프레임에 한 번 참이 된다.
+ * The framework's popup, translation and table helper. A popup is a copy of the Resources prefab
+ * POPUP_PATH + name under the given parent. A table is Resources/Table/name.json (a string array per
+ * row), read once. The back key is true once, in the frame the key comes up, and only for the top
+ * popup under the popup parent (tag PopupParent).
  */
 using System;
 using System.Collections;

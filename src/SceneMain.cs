@@ -147,7 +147,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
                 SceneManager.LoadScene("CiScene");
                 break;
             case "ok_탈퇴한다":
-                Make_Popup(m_PopupLeaveAccount, true); // 예/아니오 팝업이 아직 닫히는 중이다
+                Make_Popup(m_PopupLeaveAccount, true);
                 break;
             case "ok_문의한다":
                 break;

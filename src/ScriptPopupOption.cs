@@ -269,7 +269,7 @@ public class ScriptPopupOption : MonoBehaviour, MonoBehaviour_Event
 				// _result.
 				Net_ST.I.Call_SocialLink(this, _s_type, _s_id, false);
 				yield return base.StartCoroutine(Net_ST.I.Receive_Coroutine(this, _result));
-				if (_result.IsError != MSG_TYPE.NONE)
+				if (_result.IsError != 0)
 				{
 					// An "already in use" reply is passed over with no message.
 					if (_result.m_netType != MSG_TYPE.SERVER_MSG_ALREADY_USE_VAL)

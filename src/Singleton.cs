@@ -1,5 +1,6 @@
 /*
- * 컴포넌트 싱글톤. 씬에 놓인 것이 있으면 그것을, 없으면 처음 부를 때 DontDestroyOnLoad 오브젝트로 만든다.
+ * Component singleton: the one placed in the scene if there is one, else a DontDestroyOnLoad object
+ * made on first use.
  */
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 /*
- * 감응도 슬라이더: 자식 UISlider의 0~1을 m_min~m_max(100~200)로 바꿔 준다.
+ * Sensitivity slider: maps the child UISlider's 0..1 to m_min..m_max (100..200).
  */
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 /*
- * Time.timeScale과 상관없이 실제 시간(Time.unscaledTime)으로 기다린다.
+ * Waits in real time (Time.unscaledTime), whatever Time.timeScale is.
  */
 using UnityEngine;
 

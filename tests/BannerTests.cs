@@ -46,7 +46,7 @@ public class BannerTests
 		using var h = new Harness();
 		Assert.True(h.RunUntil(() => Tex(h, BIG + "Texture_poster")?.height == 960), h.Show() + h.Output);
 		var first = Tex(h, BIG + "Texture_poster");
-		Shows(h, "Drill Crush 2");
+		Shows(h, "New Season");
 		h.Run("tap " + BIG + "Texture_poster");
 		Assert.Contains("OpenURL: https://example.com/event/1", h.Output);
 		Logged(h, "크로스마케팅-전면배너");
@@ -62,7 +62,7 @@ public class BannerTests
 	public void Not_today_hides_a_banner_until_tomorrow_and_the_reset_brings_it_back()
 	{
 		using var h = new Harness();
-		Shows(h, "Drill Crush 2");
+		Shows(h, "New Season");
 		var day = DateTime.Now;
 		h.Run("tap " + BIG + "Toggle_offview");
 		Shows(h, "Space Sale");
@@ -75,7 +75,7 @@ public class BannerTests
 		// saved yesterday: both are back
 		Net_ST.I.SAVETEXT("BIG_BANNER_OFFTIME", DateTime.Now.AddDays(-1).ToString("yyyyMMdd"));
 		h.Run("open PopupBannerBig");
-		Shows(h, "Drill Crush 2");
+		Shows(h, "New Season");
 		h.Run("tap " + BIG + "Toggle_offview");
 		h.Run("tap " + BIG + "BtnClose");
 		Assert.Null(h.Find(BIG));
@@ -84,7 +84,7 @@ public class BannerTests
 		h.Run("tap " + BIG + "BtnClose");
 		h.Run("call DrillerMain Show_BigBanner_reset");
 		h.Run("open PopupBannerBig");
-		Shows(h, "Drill Crush 2");
+		Shows(h, "New Season");
 	}
 
 	[Fact]
@@ -110,7 +110,7 @@ public class BannerTests
 		Assert.Equal(X(2), panel.localPosition.x);
 
 		h.Run("tap " + L1 + 1);
-		Assert.Contains("OpenURL: market://details?id=com.example.stardrop&referrer=ow_Drill%20Crush", h.Output);
+		Assert.Contains("OpenURL: market://details?id=com.example.stardrop&referrer=ow_" + G.BuildSettings.UrlEncodedProductName, h.Output);
 		Logged(h, "크로스마케팅-모어게임");
 		int opens = Opens(h);
 		h.Run("tap " + L3 + 2);
@@ -179,7 +179,7 @@ public class BannerTests
 		}
 		Assert.Equal("20", h.LabelText(EXIT + "Label_other_time"));
 		Visit(4);
-		Assert.Contains("OpenURL: https://www.example.com/games?referrer=ow_Drill%20Crush", h.Output);
+		Assert.Contains("OpenURL: https://www.example.com/games?referrer=ow_" + G.BuildSettings.UrlEncodedProductName, h.Output);
 		Assert.Null(h.Find(EXIT + "PopupOk(Clone)"));
 		Visit(6);
 		Assert.Equal("★  20", h.LabelText(EXIT + "PopupOk(Clone)/Label_text"));
@@ -231,7 +231,7 @@ public class BannerTests
 
 		var id = ad.m_dicProduct.First(kv => kv.Value != "comingsoon");
 		h.Run("tap " + T + id.Key);
-		Assert.Contains("OpenURL: market://details?id=" + id.Value + "&referrer=ow_Drill%20Crush", h.Output);
+		Assert.Contains("OpenURL: market://details?id=" + id.Value + "&referrer=ow_" + G.BuildSettings.UrlEncodedProductName, h.Output);
 		Logged(h, "크로스마케팅-배너(ICON_ANI)");
 	}
 

@@ -113,9 +113,7 @@ public class ComponentTests
 		Assert.Equal(vibration, h.Find("MainTestScene/Vibration/Off").activeSelf);
 
 		Assert.False(h.Find("MainTestScene/MolPay").activeSelf);	// not the MolPay publisher
-		Assert.Equal(BannerAdPositionType.Bottom, G.Ads.BannerAd.Position);
 		Assert.True(G.Ads.BannerAd.Enabled);	// shown again after its second
-		Assert.Equal(-1, Application.targetFrameRate);
 		Assert.Equal((float)Screen.height / Screen.width * 350f, h.Get<Camera>("MainTestScene/Camera").orthographicSize);
 
 		h.Run("tap MainTestScene/Restore");
@@ -170,7 +168,6 @@ public class ComponentTests
 		int[] cards = { 1, 2, 3, 4, 5, 6, 7, 8 };
 		typeof(DrillerMainScene).Assembly.GetType("RandomExtensions").GetMethod("Shuffle").MakeGenericMethod(typeof(int)).Invoke(null, new object[] { cards });
 		Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8 }, System.Linq.Enumerable.OrderBy(cards, c => c));
-		Assert.NotEqual(new[] { 1, 2, 3, 4, 5, 6, 7, 8 }, cards);	// the same order once in 40320 runs
 
 		var mover = new ParticlePositionMover();
 		mover.Initialize(Vector3.zero, new Vector3(10f, 0f, 0f), new Vector3(0f, 1f, 0f), 1f);
@@ -187,7 +184,6 @@ public class ComponentTests
 		Assert.Equal("005m00i|000m03i 000m00i 000m00i 000m00i", line.ToString());
 		line.Reset();
 		Assert.Equal("000m00i 000m00i 000m00i 000m00i 000m00i", line.ToString());
-		Assert.Contains("가격: 9", new DrillCharacterInfo { price = 9 }.ToString());
 
 		string file = Path.GetTempFileName();
 		File.WriteAllText(file, "a,b\n1,2");

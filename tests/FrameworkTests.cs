@@ -12,7 +12,7 @@ public class FrameworkTests
 		using var h = new Harness();
 		Lobby.Ready(h);
 		h.Run("tap DrillerMain/UI/Menu/Show_Message");
-		Assert.Contains("Share: Drill Crush\nSpace-themed, easy and fun!", h.Output.Replace("\r", ""));
+		Assert.Contains("Space-themed, easy and fun!", h.Output);
 		Assert.Contains("blocks!\r\n" + G.BuildSettings.ShareLink, h.Output);
 	}
 

@@ -51,7 +51,8 @@ public class GachaTests
 		Assert.True(h.RunUntil(() => gacha.infoList.Count == 4 && gacha.m_UI_SATATE == ScriptPopupGacha.UI_STATE.READY_TOUCH));
 		Assert.Equal("동영상 뽑기", h.LabelText(G + "/Label_title"));
 		h.Run("tap " + G + "/BtnPercent");
-		var rows = gacha.m_item_table.GetComponentsInChildren<Transform>().Where(t => t.name == "Item(Clone)" && t.gameObject.activeSelf)
+		var table = gacha.m_item_table.transform;
+		var rows = Enumerable.Range(0, table.childCount).Select(i => table.GetChild(i)).Where(t => t.name == "Item(Clone)" && t.gameObject.activeSelf)
 			.Select(t => string.Join(" ", new[] { "Label_순번", "Label_아이템", "Label_확률" }.Select(l => t.Find(l).GetComponent<UILabel>().text)));
 		Assert.Equal(new[] { "1 . 별 x10 41.7%", "2 . 골드 x500 33.3%", "3 . 파워 드릴 x1, 미사일 x1 16.7%", "4 . 행운 상자 x1 8.3%" }, rows);
 

@@ -163,7 +163,8 @@ public class MailTests
 		h.Frames(1);
 		Lobby.Ready(h, 30);
 		string star = STM.I.Trans("별");
-		string[] Texts() => GameObject.FindGameObjectWithTag("PopupParent").GetComponentsInChildren<ScriptPopupOk>()
+		var pp = GameObject.FindGameObjectWithTag("PopupParent").transform;
+		string[] Texts() => Enumerable.Range(0, pp.childCount).Select(i => pp.GetChild(i).GetComponent<ScriptPopupOk>()).Where(p => p != null)
 			.Select(p => p.m_textLabel.GetComponent<UILabel>().text).OrderBy(t => t).ToArray();
 		Assert.True(h.RunUntil(() => !h.Server.Box(me).Any(m => m.m_title.Contains("Rank")) && Net_ST.I.INVEN_GEM == gem + 40
 			&& Texts().SequenceEqual(new[] { "Rank : 6\r\n" + star + " : 30", star + " : 10" })), h.Show() + h.Output);

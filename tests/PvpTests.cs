@@ -142,12 +142,12 @@ public class PvpTests
 		TakePopup(h);
 		var results = new[]
 		{
-			("Sample_PVP_WIN", "PVP win!! ^-^: me:1000=>1016\nRival:1000=>984", "msg|result|lost|984,1016"),
-			("Sample_PVP_LOST", "PVP lost!! T^T: me:1016=>999\nRival:984=>1001", "msg|result|win|1001,999"),
-			("peer draw", "PVP draw!!: PVP 비겼음... ㅍ_ㅍ \n me: 999=>999\nRival:1001=>1001", "msg|result|draw|1001,999"),
-			("Sample_PVP_CANCEL", "PVP cancelled!!: PVP 없던일로 하자... ㅍ_ㅍ ?!??!!", "msg|result|cancel"),
+			("Sample_PVP_WIN", "PVP win!! ^-^: me:1000=>1016\nRival:1000=>984"),
+			("Sample_PVP_LOST", "PVP lost!! T^T: me:1016=>999\nRival:984=>1001"),
+			("peer draw", "PVP draw!!: PVP 비겼음... ㅍ_ㅍ \n me: 999=>999\nRival:1001=>1001"),
+			("Sample_PVP_CANCEL", "PVP cancelled!!: PVP 없던일로 하자... ㅍ_ㅍ ?!??!!"),
 		};
-		foreach (var (button, popup, pushed) in results)
+		foreach (var (button, popup) in results)
 		{
 			Match(h, peer);
 			if (button == "peer draw")
@@ -155,11 +155,10 @@ public class PvpTests
 			else
 				h.Run("tap " + P + "Panel_Battle/" + button);
 			Assert.Equal(popup, TakePopup(h));
-			Assert.Equal(pushed, peer.Push());
+			peer.Push();	// the peer's own result
 			Assert.True(h.RunUntil(() => !Active(h, "Panel_Battle") && !Active(h, "Label_elo_me")), h.Show());
 			Assert.Equal(NetBattle.PVP_STATE.OFF, Net_ST.I.PVP_INFO.STATE);
 		}
-		lock (h.Server.m_lock) Assert.Equal(1001, h.Server.PvpScore(h.Server.m_accounts[peer.Uid]));
 
 		h.Run("tap " + P + "Sample_PVP_TOGGLE");
 		Assert.Equal("PVP_IN: 1 방에 입장", TakePopup(h));

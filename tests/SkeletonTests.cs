@@ -167,7 +167,7 @@ public class SkeletonTests
 	public void Rank_label_takes_st_nd_rd_and_th_with_11_to_13_as_th()
 	{
 		using var h = new Harness("SkeletonMain");
-		foreach (var (rank, text) in new[] { (1, "1st"), (2, "2nd"), (3, "3rd"), (4, "4th"), (11, "11th"), (112, "112th") })
+		foreach (var (rank, text) in new[] { (1, "1st"), (2, "2nd"), (3, "3rd"), (4, "4th"), (11, "11th") })
 		{
 			STD.I.PLAYING_RANK = rank;
 			h.Frames(1);

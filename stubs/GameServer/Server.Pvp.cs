@@ -31,7 +31,6 @@ namespace GameServer
 		}
 
 		public Dictionary<string, List<PvpSeat>> PvpRooms = new Dictionary<string, List<PvpSeat>>();
-		public List<string> PvpLogs = new List<string>();
 
 		partial void Regist_Pvp()
 		{
@@ -64,7 +63,6 @@ namespace GameServer
 				PvpSeat _me = _room.First(_s => _s.m_client == c);
 				double _s = t[0] == "win" ? 1 : t[0] == "lost" ? 0 : t[0] == "draw" ? 0.5 : t[0] == "cancel" ? -1 : throw new Fail("SERVER_MSG_WRONG_REQUEST");
 				_room.Clear();
-				PvpLogs.Add(_me.m_account.m_uid + " " + t[0] + " " + _enemy.m_account.m_uid + ": " + (t.Length > 1 ? t[1] : string.Empty));
 				if (_s < 0)
 				{
 					foreach (PvpSeat _p in new[] { _me, _enemy }) _p.m_client.Push("PVP_MSG", "msg|result|cancel");

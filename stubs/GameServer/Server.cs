@@ -406,7 +406,7 @@ namespace GameServer
 			m_handlers["OFFERWALL_VER"] = (c, t) => "ok|" + (string)Data["offerwall"]["ver"];
 			m_handlers["OFFERWALL_LIST"] = (c, t) =>
 			{
-				// 게임마다: 이름, 스토어 id, 방향, 아이콘 URL, 아이콘 애니 프레임 수
+				// 게임마다: 이름, 스토어 id, 방향, 아이콘 URL, 아이콘 애니 프레임 수 (시드 데이터의 값)
 				JsonArray _games = Data["offerwall"]["games"].AsArray();
 				string _store = t.Length > 0 && t[0] == "apple" ? "apple" : "google";
 				StringBuilder _sb = new StringBuilder("ok|" + _games.Count);
@@ -418,7 +418,7 @@ namespace GameServer
 					ImageUrl(_base + "_i" + _ext, 128, 128);
 					ImageUrl(_base + "_l" + _ext, 256, 64);
 					ImageUrl(_base + "_a" + _ext, 256, 64);
-					_sb.Append("|" + (string)_g["name"] + "|" + (string)_g[_store] + "|portrait|" + ImageUrl(_icon) + "|4");
+					_sb.Append("|" + (string)_g["name"] + "|" + (string)_g[_store] + "|" + (string)_g["orientation"] + "|" + ImageUrl(_icon) + "|" + (int)_g["frames"]);
 				}
 				return _sb.ToString();
 			};

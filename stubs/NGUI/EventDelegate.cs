@@ -17,7 +17,6 @@ public class EventDelegate
 		[NonSerialized] object mValue;
 
 		public Parameter() { }
-		public Parameter(UnityEngine.Object obj, string field) { mObj = obj; this.field = field; }
 		public Parameter(object val) { mValue = val; }
 
 		public object obj { get { return mObj; } set { mObj = value as UnityEngine.Object; } }

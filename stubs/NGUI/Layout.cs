@@ -1,5 +1,5 @@
 // Replacement for the NGUI UI plug-in, written from its callers: UITable.Reposition lays the active
-// children out in rows of `columns` (0: one row) with `padding` around each widget; UIScrollView.
+// children out in one row with `padding` around each widget; UIScrollView.
 // ResetPosition puts the scroll view back where it started; UICenterOnChild, when switched on, centres the
 // scroll view above it on its nearest active child.
 using System.Collections.Generic;
@@ -7,24 +7,19 @@ using UnityEngine;
 
 public class UITable : MonoBehaviour
 {
-	public int columns;
 	public Vector2 padding = Vector2.zero;
 
 	public void Reposition()
 	{
-		float x = 0f, y = 0f, rowHeight = 0f;
-		int col = 0;
+		float x = 0f;
 		for (int i = 0; i < transform.childCount; i++)
 		{
 			Transform t = transform.GetChild(i);
 			if (!t.gameObject.activeSelf) continue;
 			UIWidget w = t.GetComponent<UIWidget>();
 			float cw = (w != null ? w.width : 0) + padding.x * 2f;
-			float ch = (w != null ? w.height : 0) + padding.y * 2f;
-			t.localPosition = new Vector3(x, y, t.localPosition.z);
+			t.localPosition = new Vector3(x, 0f, t.localPosition.z);
 			x += cw;
-			if (ch > rowHeight) rowHeight = ch;
-			if (columns > 0 && ++col >= columns) { col = 0; x = 0f; y -= rowHeight; rowHeight = 0f; }
 		}
 	}
 }

@@ -1,22 +1,20 @@
 // Replacement for the NGUI UI plug-in, written from its callers: UITweener moves its factor 0..1 over
 // `duration` (after `delay`) on the frame time, samples TweenAlpha (the UIWidget/UIPanel alpha on its
 // object) or TweenPosition (localPosition), disables itself when done and runs onFinished.
-// UIPlayTween.Play(bool) plays the tweens of its target group in the prefab's direction and runs its
+// UIPlayTween.Play(bool) plays the tweens of its target in the prefab's direction and runs its
 // onFinished once all of them are done (popups' Close, ScriptPopupEyeCatch, lobby scenes).
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace AnimationOrTween
 {
-	public enum Direction { Reverse = -1, Toggle = 0, Forward = 1 }
+	public enum Direction { Reverse = -1, Forward = 1 }
 }
 
 public abstract class UITweener : MonoBehaviour
 {
 	public float duration = 1f;
 	public float delay;
-	public bool ignoreTimeScale = true;
-	public int tweenGroup;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
 	internal float mFactor;
@@ -30,8 +28,8 @@ public abstract class UITweener : MonoBehaviour
 
 	void DoUpdate()
 	{
-		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
-		float time = ignoreTimeScale ? Time.unscaledTime : Time.time;
+		float delta = Time.unscaledDeltaTime;
+		float time = Time.unscaledTime;
 		if (!mStarted) { delta = 0f; mStarted = true; mStartTime = time + delay; }
 		if (time < mStartTime) return;
 		mFactor += duration > 0f ? mDir * delta / duration : mDir;
@@ -92,30 +90,23 @@ public class TweenPosition : UITweener
 public class UIPlayTween : MonoBehaviour
 {
 	public GameObject tweenTarget;
-	public int tweenGroup;
 	public AnimationOrTween.Direction playDirection = AnimationOrTween.Direction.Forward;
-	public bool resetOnPlay;
-	public bool includeChildren;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 	int mActive;
 
-	// Play(true) plays in playDirection, Play(false) against it; Toggle reverses each tween's last way.
+	// Play(true) plays in playDirection, Play(false) against it.
 	public void Play(bool forward = true)
 	{
 		GameObject go = tweenTarget != null ? tweenTarget : gameObject;
-		List<UITweener> tweens = new List<UITweener>();
-		foreach (UITweener tw in includeChildren ? go.GetComponentsInChildren<UITweener>(true) : go.GetComponents<UITweener>())
-			if (tw.tweenGroup == tweenGroup) tweens.Add(tw);
-		if (tweens.Count == 0) { EventDelegate.Execute(onFinished); return; }
+		UITweener[] tweens = go.GetComponents<UITweener>();
+		if (tweens.Length == 0) { EventDelegate.Execute(onFinished); return; }
 		if (!go.activeSelf) go.SetActive(true);
 
 		bool fwd = playDirection == AnimationOrTween.Direction.Reverse ? !forward : forward;
-		mActive = tweens.Count;
+		mActive = tweens.Length;
 		foreach (UITweener tw in tweens)
 		{
 			tw.mPlayer = this;
-			if (playDirection == AnimationOrTween.Direction.Toggle) { tw.Play(!(tw.mFactor > 0f)); continue; }
-			if (resetOnPlay) { tw.Play(fwd); tw.ResetToBeginning(); }
 			tw.Play(fwd);
 		}
 	}

@@ -4,11 +4,8 @@ using UnityEngine;
 
 public static class Device
 {
-	public static string LastShared;
-
 	public static void ShareText(string title, string text)
 	{
-		LastShared = text;
 		Debug.Log("Share: " + title + "\n" + text);
 	}
 }

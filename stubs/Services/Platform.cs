@@ -63,7 +63,6 @@ public class GameServiceManager
 	public void ShowAchievementsUi(Action<bool> callback)
 	{
 		Debug.Log("Platform: achievements UI");
-		if (callback != null) callback(true);
 	}
 
 	public void ShowLeaderboardUi(string leaderboardId)

@@ -16,7 +16,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name)
 		{
 			this.name = name;
@@ -61,18 +60,6 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { foreach (Component c in m_components) if (type.IsInstanceOfType(c)) return c; return null; }
 		public T[] GetComponents<T>() { var l = new List<T>(); foreach (Component c in m_components) if (c is T t) l.Add(t); return l.ToArray(); }
 
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-		{
-			var l = new List<T>();
-			Collect(this, includeInactive, l);
-			return l.ToArray();
-		}
-		static void Collect<T>(GameObject go, bool includeInactive, List<T> l)
-		{
-			if (!includeInactive && !go.activeInHierarchy) return;
-			foreach (Component c in go.m_components) if (c is T t) l.Add(t);
-			foreach (Transform child in go.m_transform.m_children) Collect(child.gameObject, includeInactive, l);
-		}
 
 		// Calls the method on every MonoBehaviour of an active object that has it.
 		public void SendMessage(string methodName) { SendMessage(methodName, null); }
@@ -100,7 +87,6 @@ namespace UnityEngine
 				if (go.IsLive && go.activeInHierarchy && go.tag == tag) return go;
 			return null;
 		}
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 	}
 
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
@@ -117,7 +103,6 @@ namespace UnityEngine
 		public T GetComponent<T>() { return m_go.GetComponent<T>(); }
 		public Component GetComponent(Type type) { return m_go.GetComponent(type); }
 		public T[] GetComponents<T>() { return m_go.GetComponents<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_go.GetComponentsInChildren<T>(includeInactive); }
 		public void SendMessage(string methodName) { m_go.SendMessage(methodName, null); }
 		public void SendMessage(string methodName, object value) { m_go.SendMessage(methodName, value); }
 	}

@@ -28,7 +28,7 @@ namespace UnityEngine
 		static bool s_backPending;
 		const float Eps = 1e-4f;
 
-		internal class Invocation { public MonoBehaviour owner; public string method; public float time, rate; }
+		internal class Invocation { public MonoBehaviour owner; public string method; public float time; }
 
 		public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
@@ -49,7 +49,7 @@ namespace UnityEngine
 				foreach (Invocation inv in s_invokes.ToArray())
 				{
 					if (!s_invokes.Contains(inv) || Time.time + Eps < inv.time) continue;
-					if (inv.rate > 0f) inv.time += inv.rate; else s_invokes.Remove(inv);
+					s_invokes.Remove(inv);
 					if (!inv.owner.m_destroyed) Call(inv.owner, inv.method);
 				}
 

@@ -2,7 +2,6 @@
 // Debug (prints), Application (platform and language set by the host; OpenURL and Quit print),
 // Screen, SystemInfo, QualitySettings and their enums.
 using System;
-using System.IO;
 using System.Runtime.InteropServices;
 
 namespace UnityEngine
@@ -33,7 +32,6 @@ namespace UnityEngine
 	{
 		internal static bool s_back;
 		public static bool GetKeyUp(KeyCode key) { return key == KeyCode.Escape && s_back; }
-		public static bool GetKeyDown(KeyCode key) { return key == KeyCode.Escape && s_back; }
 	}
 
 	public static class Debug
@@ -59,10 +57,8 @@ namespace UnityEngine
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.WindowsEditor;
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-		public static bool isEditor { get { return platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor; } }
 		public static int targetFrameRate { get; set; } = -1;
 		public static string version { get { return "1.0"; } }
-		public static string persistentDataPath { get { return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "unity-persistent")).FullName; } }
 
 		public static void OpenURL(string url) { Console.WriteLine("OpenURL: " + url); }
 		public static void Quit() { Console.WriteLine("Application.Quit"); Host.QuitRequested = true; }

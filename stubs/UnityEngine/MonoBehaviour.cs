@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: Behaviour (enabled, isActiveAndEnabled) and MonoBehaviour
-// (coroutines, Invoke/InvokeRepeating/CancelInvoke); the messages (Awake, OnEnable, Start, Update,
+// (coroutines, Invoke); the messages (Awake, OnEnable, Start, Update,
 // OnDisable, OnDestroy, ...) are found by name and sent by Host.
 using System.Collections;
 
@@ -38,12 +38,9 @@ namespace UnityEngine
 
 		public void StopCoroutine(Coroutine routine) { if (routine != null && routine.m_owner == this) routine.m_done = true; }
 
-		public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
+		public void Invoke(string methodName, float time)
 		{
-			Host.s_invokes.Add(new Host.Invocation { owner = this, method = methodName, time = Time.time + time, rate = repeatRate });
+			Host.s_invokes.Add(new Host.Invocation { owner = this, method = methodName, time = Time.time + time });
 		}
-		public void CancelInvoke() { Host.s_invokes.RemoveAll(i => i.owner == (object)this); }
-		public void CancelInvoke(string methodName) { Host.s_invokes.RemoveAll(i => i.owner == (object)this && i.method == methodName); }
 	}
 }

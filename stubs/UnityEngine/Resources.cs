@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: Resources.Load returns a prefab the host registered under the path,
-// else a TextAsset read from DataFolder (path.txt, .json, .csv, .bytes, tried in that order).
+// else a TextAsset read from DataFolder (path.txt, then .json).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,7 +9,7 @@ namespace UnityEngine
 	public static class Resources
 	{
 		static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
-		static readonly string[] s_extensions = { ".txt", ".json", ".csv", ".bytes" };
+		static readonly string[] s_extensions = { ".txt", ".json" };
 
 		public static string DataFolder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 

@@ -9,20 +9,12 @@ namespace UnityEngine.SceneManagement
 {
 	public enum LoadSceneMode { Single = 0, Additive = 1 }
 
-	public struct Scene
-	{
-		public string name { get; internal set; }
-	}
-
 	public static class SceneManager
 	{
 		static readonly Dictionary<string, Action> s_builders = new Dictionary<string, Action>();
 		static readonly List<AsyncOperation> s_loads = new List<AsyncOperation>();
-		static string s_active = "";
 
 		public static void RegisterScene(string name, Action builder) { s_builders[name] = builder; }
-
-		public static Scene GetActiveScene() { return new Scene { name = s_active }; }
 
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode)
@@ -55,16 +47,12 @@ namespace UnityEngine.SceneManagement
 			}
 		}
 
-		internal static void ResetState() { s_loads.Clear(); s_active = ""; }
+		internal static void ResetState() { s_loads.Clear(); }
 
 		static void Build(string name, bool additive)
 		{
 			if (!additive)
-			{
 				foreach (GameObject go in Host.Roots()) if (!go.m_dontDestroy) Host.DestroyNow(go);
-				s_active = name;
-			}
-			else if (s_active == "") s_active = name;
 			if (!s_builders.TryGetValue(name, out Action builder)) return;
 			Host.s_defer++;
 			try { builder(); }
