@@ -14,12 +14,12 @@ public static class NickNameChecker
 		if (s_words == null)
 		{
 			TextAsset _asset = Resources.Load<TextAsset>("Table/badname");
-			s_words = _asset == null ? new string[0] : _asset.text.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+			// 읽을 때 한 번만 다듬는다 (빈칸만 있던 줄은 빈 단어가 된다)
+			s_words = _asset == null ? new string[0] : Array.ConvertAll(_asset.text.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries), _w => _w.Trim().ToLower());
 		}
 		string _text = _name.Replace(" ", string.Empty).ToLower();
-		foreach (string _line in s_words)
+		foreach (string _word in s_words)
 		{
-			string _word = _line.Trim().ToLower();
 			if (_word.Length > 0 && _text.Contains(_word)) return true;
 		}
 		return false;

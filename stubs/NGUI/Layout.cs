@@ -1,7 +1,7 @@
 // Replacement for the NGUI UI plug-in, written from its callers: UITable.Reposition lays the active
-// children out in one row with `padding` around each widget; UIScrollView.
-// ResetPosition puts the scroll view back where it started; UICenterOnChild, when switched on, centres the
-// scroll view above it on its nearest active child.
+// children out in one row with `padding` around each widget; UIScrollView.ResetPosition puts the
+// scroll view back where it started; UICenterOnChild, when switched on, centres the scroll view above
+// it on its nearest active child.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -17,7 +17,7 @@ public abstract class UITweener : MonoBehaviour
 	public float delay;
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 
-	internal float mFactor;
+	float mFactor;
 	internal UIPlayTween mPlayer;
 	float mDir = 1f;
 	float mStartTime;

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine: Behaviour (enabled, isActiveAndEnabled) and MonoBehaviour
-// (coroutines, Invoke); the messages (Awake, OnEnable, Start, Update,
-// OnDisable, OnDestroy, ...) are found by name and sent by Host.
+// (coroutines, Invoke); the messages (Awake, OnEnable, Start, Update, OnDisable, OnDestroy, ...) are
+// found by name and sent by Host.
 using System.Collections;
 
 namespace UnityEngine
