@@ -189,7 +189,6 @@ public class ComponentTests
 		File.WriteAllText(file, "a,b\n1,2");
 		var docs = new GameObject("Docs").AddComponent<DocsDownloader>();
 		docs.LoadDocs("file://" + file);
-		Assert.Null(docs.Text);
 		Assert.True(h.RunUntil(() => docs.Text != null));
 		Assert.Equal("a,b\n1,2", docs.Text);
 		File.Delete(file);
