@@ -142,6 +142,7 @@ public class BannerTests
 		h.Run("back");
 		ToOthers(h, 2);
 		Assert.Equal("4", Net_ST.I.LOADTEXT("OFFERWALL_VER"));
+		Assert.True(On(h, L1 + 0) && On(h, L1 + 1), h.Show());
 	}
 
 	[Fact]

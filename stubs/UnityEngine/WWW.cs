@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: WWW fetches http(s):// through HttpClient and file:// from disk on a
-// background task; a coroutine yields it until isDone. texture reads the PNG's size from its IHDR chunk.
+// background task; a coroutine yields it until isDone, which is never in the frame the WWW was made.
+// texture reads the PNG's size from its IHDR chunk.
 using System;
 using System.IO;
 using System.Net;
@@ -13,6 +14,7 @@ namespace UnityEngine
 	{
 		static readonly HttpClient s_http = new HttpClient();
 		readonly Task m_task;
+		readonly int m_frame = Host.FrameCount;
 		byte[] m_bytes;
 		string m_error;
 
@@ -35,7 +37,7 @@ namespace UnityEngine
 		}
 
 		public string url { get; }
-		public bool isDone { get { return m_task.IsCompleted; } }
+		public bool isDone { get { return m_task.IsCompleted && Host.FrameCount > m_frame; } }
 		public override bool keepWaiting { get { return !isDone; } }
 		public string error { get { return isDone ? m_error : null; } }
 		public byte[] bytes { get { return isDone && m_bytes != null ? m_bytes : new byte[0]; } }
