@@ -18,9 +18,14 @@ public class DocsDownloader : MonoBehaviour {
 	}
 
     IEnumerator LoadData() {
-        WWW www = new WWW(url);
-        yield return www;
-        this.text = www.text;
+        using (WWW www = new WWW(url)) {
+            yield return www;
+            // A failed download is not done: Text stays null.
+            if (www.error != null) {
+                yield break;
+            }
+            this.text = www.text;
+        }
         Debug.Log(text);
         this.loadDone = true;
     }

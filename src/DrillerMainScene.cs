@@ -695,7 +695,7 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 
 	private IEnumerator Check_Login()
 	{
-		StartCoroutine(Net_ST.I.QUICK_LOGIN(delegate (Net_Result result)
+		yield return StartCoroutine(Net_ST.I.QUICK_LOGIN(delegate (Net_Result result)
 		{
 			if (!result.IsSuccess)
 			{
@@ -704,6 +704,10 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 			this.m_MailCount.SetActive(STD.I.m_myNewMail != "0");
 			this.m_MailCount.transform.Find("Label").GetComponent<UILabel>().text = STD.I.m_myNewMail;
 		}));
+		if (this.m_UI_SATATE != DrillerMainScene.UI_STATE.CHECK_LOGIN)
+		{
+			yield break;
+		}
         StartCoroutine(Net_ST.I.OFF_Load(null, delegate
         {
             SetState(DrillerMainScene.UI_STATE.CHECK_SOCIAL);
@@ -1050,6 +1054,10 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 			return;
 		}
 		GameObject gameObject = this.Make_Popup(this.m_PopupShop, false);
+		if (gameObject == null)
+		{
+			return;
+		}
 		gameObject.GetComponent<ScriptPopupShopLite>().Link_Label(this.m_Gem);
 	}
 
@@ -1079,6 +1087,10 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 			return;
 		}
 		GameObject gameObject = this.Make_Popup(this.m_PopupGacha, false);
+		if (gameObject == null)
+		{
+			return;
+		}
         gameObject.GetComponent<ScriptPopupGacha>().Init("동영상 뽑기", "normal");
     }
 
@@ -1159,6 +1171,10 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 		else
 		{
 			GameObject gameObject = this.Make_Popup(this.m_PopupRanking, false);
+			if (gameObject == null)
+			{
+				return;
+			}
 			gameObject.GetComponent<ScriptPopupRanking>().Init("주간 랭킹", "score_week");
 		}
 	}

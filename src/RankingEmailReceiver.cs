@@ -80,7 +80,7 @@ public class RankingEmailReceiver : MonoBehaviour, MonoBehaviour_Event {
 			}
 
 			Debug.Log ("메일 : " + title + " - " + data);
-			string mode_rank = title.Substring(start + 1, end - start - 2);
+			string mode_rank = title.Substring(start + 1, end - start - 1);
 			string[] mode_rank_arr = mode_rank.Split (',');
 			int rank = int.Parse (mode_rank_arr[1]);
 

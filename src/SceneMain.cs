@@ -193,6 +193,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
     {
         m_UI_SATATE = _satate;
         Check_Online();
+        if (m_UI_SATATE != _satate) return;
         if (Debug.isDebugBuild) STM.I.ShowToast(m_UI_SATATE.ToString(), string.Empty);
         switch (m_UI_SATATE)
         {
@@ -744,7 +745,9 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
             CallBack("ok_튜토리얼종료");
             return;
         }
-        Make_Popup(m_PopupTutorial, false).GetComponent<ScriptPopupTutorial>().Init_Callback(this, "CallBack", "ok_튜토리얼종료");
+        GameObject _win = Make_Popup(m_PopupTutorial, false);
+        if (_win == null) return;
+        _win.GetComponent<ScriptPopupTutorial>().Init_Callback(this, "CallBack", "ok_튜토리얼종료");
 
         Net_ST.I.SAVETEXT("TUTORIAL_VIEW", "true");
     }
@@ -856,6 +859,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
     {
         if (m_UI_SATATE != UI_STATE.READY_TOUCH || !Net_ST.I.IsConnect()) return;
         GameObject _win = Make_Popup(m_PopupShop);
+        if (_win == null) return;
         _win.GetComponent<ScriptPopupShopLite>().Link_Label(m_Gem);
     }
 
@@ -884,6 +888,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
         }
 
         GameObject _win = Make_Popup(m_PopupGacha);
+        if (_win == null) return;
         _win.GetComponent<ScriptPopupGacha>().Init("동영상 뽑기 (바꿔줄것)", "normal");
     }
 
@@ -944,6 +949,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
             return;
         }
         GameObject _win = Make_Popup(m_PopupRanking);
+        if (_win == null) return;
         _win.GetComponent<ScriptPopupRanking>().Init("주간 랭킹", "score_week");
     }
 

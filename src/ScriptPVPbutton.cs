@@ -49,7 +49,7 @@ public class ScriptPVPbutton : MonoBehaviour, MonoBehaviour_Event {
             return;
         }
 
-        string[] _words = _type.Split( '|' );
+        string[] _words = _type.Split( new char[] { '|' }, 2 );
         switch ( _words[0] ) {
         case "ok_메세지전송":   Sample_PVP_MESSAGE( _words[1] );    break;
         case "ok_데이터전송":   Sample_PVP_DATA( _words[1] );       break;

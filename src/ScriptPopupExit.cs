@@ -280,7 +280,7 @@ public class ScriptPopupExit : MonoBehaviour, MonoBehaviour_Event
 	IEnumerator Scroll_List()
 	{
 		// Count includes the template row, so one loaded row or fewer leaves nothing to cycle.
-		if(m_dicRow.Count <= 1)
+		if(m_dicRow.Count <= 2)
 			yield break;
 
 		while(true)
@@ -313,11 +313,11 @@ public class ScriptPopupExit : MonoBehaviour, MonoBehaviour_Event
 			Net_ST.I.OfferWall_ver(_sender);
 			yield return StartCoroutine(Net_ST.I.Receive_Coroutine(_sender, _result));
 			// The first token of the version reply is skipped; the second is compared with the
-			// cached version.
+			// cached version. An error reply keeps the cached list.
 			_result.m_msg_receive.NextToken();
 			string _ver_new = _result.m_msg_receive.NextToken();
 			string _ver_old = Net_ST.I.LOADTEXT("OFFERWALL_VER");
-			_is_new = (_ver_old != _ver_new);
+			_is_new = (_result.IsError == MSG_TYPE.NONE && _ver_old != _ver_new);
 
 			if(_is_new == true)
 			{

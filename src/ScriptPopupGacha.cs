@@ -132,7 +132,7 @@ public class ScriptPopupGacha : MonoBehaviour, MonoBehaviour_Event
                 // Forces READY_TOUCH so the guard in Close lets the closing tween start.
                 m_UI_SATATE = UI_STATE.READY_TOUCH;
                 Close();
-                break;
+                return;
             default:
                 STM.I.Default_Event(this, transform, _msg_type, _msg);
                 m_UI_SATATE = UI_STATE.READY_TOUCH;

@@ -264,12 +264,12 @@ public class ScriptPopupInvenDetail : MonoBehaviour, MonoBehaviour_Event {
     public void Click_Sell() {
 
         // Selling takes two steps. The first press hides the use button and reveals the quantity
-        // controls; only a press while they are shown sends the request.
+        // controls; only a press while they are shown and touch is ready sends the request.
         if (!m_group_control.activeInHierarchy) {
             m_button_use.SetActive(false);
             m_group_control.SetActive(true);
             m_group_base.GetComponent<UISprite>().height += m_group_control.GetComponent<UISprite>().height;
-        } else {
+        } else if (m_UI_SATATE == UI_STATE.READY_TOUCH) {
             // The payload is the item id and the count joined by a colon, e.g. 1203:3 sells three
             // of item 1203.
             Net_ST.I.Call_InvenSell(this, m_item_id + ":" + m_sell_count);

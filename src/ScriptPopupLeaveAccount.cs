@@ -74,12 +74,15 @@ public class ScriptPopupLeaveAccount : MonoBehaviour, MonoBehaviour_Event {
         switch (_msg_type) {
             //탈퇴하기
             case MSG_TYPE.KILL_ME:
-                // Only the ok result is handled; any other result leaves the state at CALL_KILLME,
-                // so Close stays blocked.
+                // The ok result shows the confirm popup; any other result makes the popup accept
+                // touches again.
                 string result = _msg.NextToken();
                 switch (result) {
                     case "ok":
                         STM.I.PopupOk(this, transform, "탈퇴 완료", "게임 초기화면으로 이동합니다.", "CallBack", "ok_프로그램리셋");
+                        break;
+                    default:
+                        m_UI_SATATE = UI_STATE.READY_TOUCH;
                         break;
                 }
                 break;
@@ -97,7 +100,9 @@ public class ScriptPopupLeaveAccount : MonoBehaviour, MonoBehaviour_Event {
     /// 계정 탈퇴
     /// </summary>
     public void Click_LeaveAccount() {
-
+        if (m_UI_SATATE != UI_STATE.READY_TOUCH) {
+            return;
+        }
         string box_str = Net_ST.I.CPC(m_textbox_testament.value);
         Net_ST.I.KILL_ME(this, box_str);
         // Blocks Close and the back button until a reply changes the state.

@@ -129,7 +129,9 @@ public class ScriptPopupMail : MonoBehaviour, MonoBehaviour_Event {
 
                 // Removed rows leave gaps in the table, so it is repositioned on the next Update.
                 m_tableRepaint = true;
-                Net_ST.I.Call_MailDel(this, del_mailid);
+                if (!string.IsNullOrEmpty(del_mailid)) {
+                    Net_ST.I.Call_MailDel(this, del_mailid);
+                }
                 break;
         }
     }
@@ -281,16 +283,19 @@ public class ScriptPopupMail : MonoBehaviour, MonoBehaviour_Event {
                 _mailObj.date = DateTime.ParseExact(msg.NextToken(), "yyyy-MM-dd-HH-mm"
                     , CultureInfo.InvariantCulture, DateTimeStyles.None);
                 _mailObj.is_new = bool.Parse(msg.NextToken());
+                if (_mailObj.is_new) {
+                    new_mail++;
+                }
                 _mailObj.sender_id = msg.NextToken();
                 _mailObj.sender_nick = msg.NextToken();
                 _mailObj.title = msg.NextToken();
                 _mailObj.attach = msg.NextToken().Trim();
 
                 //방문자 메일 체크
-                string[] title_divide = _mailObj.title.Split(new char[] { ':' });       //타입지정을 타이틀 앞에 붙여넣는데 :으로 구분함
+                string[] title_divide = _mailObj.title.Split(new char[] { ':' }, 2);       //타입지정을 타이틀 앞에 붙여넣는데 :으로 구분함
                 // A title of m:Hello splits into m and Hello. A title with no colon keeps its
-                // whole text and falls into the item case with a warning. With more colons only
-                // the second piece is kept, so m:a:b shows a.
+                // whole text and falls into the item case with a warning. Only the first colon
+                // divides, so m:a:b shows a:b.
                 _mailObj.title = title_divide[title_divide.Length > 1 ? 1 : 0];         //2개이상이면 첫번째껀 타입지정자가 들어있는 것
 
                 //추가할 원본object

@@ -156,13 +156,15 @@ public class ScriptPopupRanking : MonoBehaviour, MonoBehaviour_Event
                 {
                     Parsing_Rank(_msg);
                     // A reply also unlocks input, even if the opening tween is still running.
-                    m_UI_SATATE = UI_STATE.READY_TOUCH;
+                    if (m_UI_SATATE == UI_STATE.CREATED)
+                        m_UI_SATATE = UI_STATE.READY_TOUCH;
                 }
                 break;
             default:
                 {
                     STM.I.Default_Event(this, this.transform, _msg_type, _msg);
-                    m_UI_SATATE = UI_STATE.READY_TOUCH;
+                    if (m_UI_SATATE == UI_STATE.CREATED)
+                        m_UI_SATATE = UI_STATE.READY_TOUCH;
                 }
                 break;
         }

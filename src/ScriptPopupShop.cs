@@ -19,13 +19,14 @@ public class ScriptPopupShop : MonoBehaviour, MonoBehaviour_Event
 {
 	/// <summary>
 	/// Lifecycle: CREATED until the shadow fade tween stops, READY_TOUCH while input is allowed,
-	/// CLOSE_ANI after Close starts the closing tween, and CLOSED just before the object is
-	/// destroyed.
+	/// CALL_INVEN_BUY while a purchase waits for its reply, CLOSE_ANI after Close starts the
+	/// closing tween, and CLOSED just before the object is destroyed.
 	/// </summary>
 	public enum UI_STATE
 	{
 		CREATED,
 		READY_TOUCH,
+		CALL_INVEN_BUY,
 		CLOSE_ANI,
 		CLOSED,
 	}
@@ -105,6 +106,7 @@ public class ScriptPopupShop : MonoBehaviour, MonoBehaviour_Event
             // Sends the chosen row's uid with a fixed count of 1, e.g. uid 205 becomes "205:1".
             // The result comes back to Event as INVEN_BUY.
             Net_ST.I.Call_InvenBuy(this, m_dic_Items[m_Buy_Target]["uid"] + ":1");
+            m_UI_SATATE = UI_STATE.CALL_INVEN_BUY;
 			break;
 		}
 	}
@@ -174,7 +176,8 @@ public class ScriptPopupShop : MonoBehaviour, MonoBehaviour_Event
                         DIC_JSON_PAKAGE_DB.Add((string)item_json[i]["pid"], item_json[i]);
                     }
                     SetLayout_pakage();
-                    m_UI_SATATE = UI_STATE.READY_TOUCH;
+                    // Still opening: the state stays, so Update still asks for the inventory.
+                    if (m_UI_SATATE != UI_STATE.CREATED) m_UI_SATATE = UI_STATE.READY_TOUCH;
                     break;
                 default:
                     STM.I.PopupOk(this, transform, "패키지상품 정보 오류", "패키지 정보 수신을 \r\n 실패했습니다.", "CallBack", "ok_패키지실패");
@@ -228,6 +231,7 @@ public class ScriptPopupShop : MonoBehaviour, MonoBehaviour_Event
 				break;
 			default:
 				STM.I.PopupOk( this, transform, "인벤 정보 오류", "인벤토리 정보 수신을 \r\n 실패했습니다.", "CallBack", "ok_인벤실패" );
+				m_UI_SATATE = UI_STATE.READY_TOUCH;
 				break;
 			}
 			break;
@@ -520,9 +524,12 @@ public class ScriptPopupShop : MonoBehaviour, MonoBehaviour_Event
                     }
                     else
                     {
-                        texture.mainTexture = www.texture;
+                        // One read of www.texture, which makes a new texture each time; two rows
+                        // with the same url may both download it, the last one is cached.
+                        Texture2D _texture = www.texture;
+                        texture.mainTexture = _texture;
                         m_tableRepaint = true;
-                        Net_ST.I.eventImage.Add(url, www.texture);
+                        Net_ST.I.eventImage[url] = _texture;
                     }
                 }
 

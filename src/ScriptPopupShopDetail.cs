@@ -117,9 +117,10 @@ public class ScriptPopupShopDetail : MonoBehaviour, MonoBehaviour_Event
                 case "ok":
                     STM.I.PopupOk(this, transform, "아이템 구매 완료", "패키지 상품을 구매하였습니다.", "CallBack", "ok_구매성공");
                     // Inven_DataUpdate receives the rest of the message first; the parent shop's
-                    // item rows are rebuilt after it.
+                    // item rows are rebuilt after it (the full shop or the lite shop, whichever
+                    // opened this detail).
                     Net_ST.I.Inven_DataUpdate(_msg);
-                    m_popup_inven.GetComponent<ScriptPopupShop>().SetLayout();
+                    m_popup_inven.SendMessage("SetLayout");
                     break;
                 case "fail":
                     STM.I.PopupOk(this, transform, "아이템 판매 실패", "판매할 아이템의 수량이 부족합니다.", "CallBack", "ok_판매실패");
@@ -148,7 +149,10 @@ public class ScriptPopupShopDetail : MonoBehaviour, MonoBehaviour_Event
             m_label_desc.text = (string)JSON_PAKAGE_DB["desc"];
             m_label_per.text = ((int)JSON_PAKAGE_DB["cost_per"]).ToString() + "%";
 
-            int buy_gold = 0;
+            // 화폐 파싱 < 료금우선 보석->금->하트 >
+            int buy_gold = (int)JSON_PAKAGE_DB["buy_gem"];
+            if (buy_gold <= 0) buy_gold = (int)JSON_PAKAGE_DB["buy_gold"];
+            if (buy_gold <= 0) buy_gold = (int)JSON_PAKAGE_DB["buy_heart"];
 			m_label_price_del.text = "[s]" + buy_gold * 100 / ((int)JSON_PAKAGE_DB["cost_per"]);
 			m_label_price.text = buy_gold.ToString();
 

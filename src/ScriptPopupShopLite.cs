@@ -471,11 +471,14 @@ public class ScriptPopupShopLite : UnityEngine.MonoBehaviour, MonoBehaviour_Even
 						yield break;
 					}
 					
-					texture.mainTexture = www.texture;
+					// 텍스쳐는 한 번만 읽는다 (읽을 때마다 새로 만든다)
+					Texture2D _texture = www.texture;
+
+					texture.mainTexture = _texture;
 
 					m_tableRepaint = true;
 					
-					Net_ST.I.eventImage.Add (url, www.texture);
+					Net_ST.I.eventImage [url] = _texture;
 				}
 				
 				yield return new WaitForEndOfFrame ();

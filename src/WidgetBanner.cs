@@ -145,16 +145,18 @@ public class WidgetBanner : MonoBehaviour, MonoBehaviour_Event
 					if (www.error != null) 
 						yield break;
 
+					// www.texture makes a new texture on each read, so it is read once.
+					Texture2D _texture = www.texture;
 					UITexture texture = target.transform.Find("poster").gameObject.GetComponent<UITexture>();
-					texture.mainTexture = www.texture;
+					texture.mainTexture = _texture;
 
-					target.GetComponent<UISprite>().height = www.texture.height;
-					target.GetComponent<BoxCollider>().size = new Vector3(target.GetComponent<BoxCollider>().size.x, (float)www.texture.height, 0);
+					target.GetComponent<UISprite>().height = _texture.height;
+					target.GetComponent<BoxCollider>().size = new Vector3(target.GetComponent<BoxCollider>().size.x, (float)_texture.height, 0);
 					
 					target.SetActive(true);
 					
 					m_tableRepaint = true;
-					Net_ST.I.eventImage.Add(url, www.texture);
+					Net_ST.I.eventImage.Add(url, _texture);
 				}
 				
 				yield return new WaitForEndOfFrame();

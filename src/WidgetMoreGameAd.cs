@@ -241,9 +241,9 @@ public class WidgetMoreGameAd : MonoBehaviour, MonoBehaviour_Event
 			string 	_ver_new = _result.m_msg_receive.NextToken();
 			string 	_ver_old = Net_ST.I.LOADTEXT("OFFERWALL_VER", string.Empty);
 			
-			// Only a changed version triggers the list download; otherwise the saved list is
-			// reused.
-			_is_new = (_ver_old != _ver_new);
+			// Only a changed version triggers the list download; otherwise, or on an error
+			// reply, the saved list is reused.
+			_is_new = (_result.IsError == MSG_TYPE.NONE && _ver_old != _ver_new);
 			
 			if (_is_new == true)
 			{

@@ -201,6 +201,7 @@ public class BannerTests
 		Assert.True(h.RunUntil(() => On(h, T + "Item_1")), h.Show() + h.Output);
 		Assert.Equal(new[] { 120, 100 }, new[] { 0, 1 }.Select(i => h.Get<UISprite>(T + "Item_" + i).height));
 		var cached = Net_ST.I.eventImage.Values.ToList();
+		Assert.Contains(Tex(h, T + "Item_1/poster"), cached);
 		h.Run("tap " + T + "Item_1");
 		Assert.Contains("OpenURL: https://example.com/small/2", h.Output);
 		// the test scene again: its rows come from the cache

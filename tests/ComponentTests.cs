@@ -192,5 +192,10 @@ public class ComponentTests
 		Assert.True(h.RunUntil(() => docs.Text != null));
 		Assert.Equal("a,b\n1,2", docs.Text);
 		File.Delete(file);
+		// a failed download gives no text
+		var missing = new GameObject("Docs").AddComponent<DocsDownloader>();
+		missing.LoadDocs("file://" + file);
+		h.Frames(10);
+		Assert.Null(missing.Text);
 	}
 }

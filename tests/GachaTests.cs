@@ -63,9 +63,14 @@ public class GachaTests
 
 		var before = Holdings(h);
 		STD.I.PLAYING_POINT = 150;
-		h.Run("tap " + G + "/BtnOpen");
+		h.Find(G + "/BtnOpen").SendMessage("OnClick");
 		Assert.Equal(50, STD.I.PLAYING_POINT);
 		const string D = PP + "PopupGachaDetail(Clone)";
+		Assert.True(h.RunUntil(() => h.Find(D) != null));
+		// the box closes with the result: a tap while it fades out draws nothing more
+		STD.I.PLAYING_POINT = 150;
+		h.Find(G + "/BtnOpen").SendMessage("OnClick");
+		Assert.Equal(150, STD.I.PLAYING_POINT);
 		var detail = h.Get<ScriptPopupGachaDetail>(D);
 		Assert.True(h.RunUntil(() => h.Find(G) == null && detail.m_UI_SATATE == ScriptPopupGachaDetail.UI_STATE.SHOW_LOOP_ANI));
 		Assert.Equal("gacha_ani_loop", detail.m_sprite.GetAnimationName());

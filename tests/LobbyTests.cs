@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -39,6 +40,9 @@ public class LobbyTests
 		var lobby = Lobby.Ready(h);
 		foreach (var shown in new[] { "ok_전면팝업종료", "ok_추천게임창닫음", "ok_출석보상팝업종료" })
 			Assert.Contains("CallBack: " + shown, h.Output);
+		// the failed login (no saved id yet) joins first, then logs in and checks the social account once
+		Assert.Equal(new[] { "POLICY", "NOTICE", "LOGIN_SOCIAL", "LOGIN", "JOIN", "LOGIN", "SOCIAL", "OTHRTGAME", "ATTENDANCE" },
+			Regex.Matches(h.Output, @"\[Toast\] CHECK_(\w+)").Select(m => m.Groups[1].Value));
 		var me = Lobby.Account(h);
 		Assert.Single(h.Server.m_accounts);
 		Assert.Equal("100", h.LabelText("DrillerMain/UI/Top/MoneyPanel/Label_gem"));	// the first day's attendance, 1:100

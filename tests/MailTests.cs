@@ -20,6 +20,7 @@ public class MailTests
 	{
 		h.Run("tap DrillerMain/UI/Menu/Show_Mail");
 		Assert.True(h.RunUntil(() => h.Get<ScriptPopupMail>(M).m_UI_SATATE == ScriptPopupMail.UI_STATE.READY_TOUCH && h.Find(M + "/Panel_list/Table/Item_0") != null), h.Show());
+		Ok(h, M);	// the unread mails are announced
 	}
 
 	/// <summary>Waits for the OK popup under the parent, returns its text and taps it away.</summary>
@@ -157,6 +158,8 @@ public class MailTests
 			me.m_values["score_week"] = "5000";
 			me.m_lastLogin = DateTime.Now.AddDays(-8).ToString("yyyy-MM-dd-HH-mm");
 			h.Server.SendMail(me, "admin", "운영자", "i:Rank [2026-12-07-score_week,300,0]", "", "gem:10");
+			// a rank right before the closing bracket
+			h.Server.SendMail(me, "admin", "운영자", "i:Rank [2016-12-05 09:44-10_wave,20]", "", "gem:5");
 		}
 		int gem = Net_ST.I.INVEN_GEM;
 		SceneManager.LoadScene("DrillerMain");
@@ -166,9 +169,9 @@ public class MailTests
 		var pp = GameObject.FindGameObjectWithTag("PopupParent").transform;
 		string[] Texts() => Enumerable.Range(0, pp.childCount).Select(i => pp.GetChild(i).GetComponent<ScriptPopupOk>()).Where(p => p != null)
 			.Select(p => p.m_textLabel.GetComponent<UILabel>().text).OrderBy(t => t).ToArray();
-		Assert.True(h.RunUntil(() => !h.Server.Box(me).Any(m => m.m_title.Contains("Rank")) && Net_ST.I.INVEN_GEM == gem + 40
-			&& Texts().SequenceEqual(new[] { "Rank : 6\r\n" + star + " : 30", star + " : 10" })), h.Show() + h.Output);
-		Assert.True(h.RunUntil(() => Me(h).GetInt("gem") == gem + 40));
+		Assert.True(h.RunUntil(() => !h.Server.Box(me).Any(m => m.m_title.Contains("Rank")) && Net_ST.I.INVEN_GEM == gem + 45
+			&& Texts().SequenceEqual(new[] { "Rank : 20\r\n" + star + " : 5", "Rank : 6\r\n" + star + " : 30", star + " : 10" })), h.Show() + h.Output);
+		Assert.True(h.RunUntil(() => Me(h).GetInt("gem") == gem + 45));
 		Assert.Equal(0, me.GetInt("score_week"));
 	}
 }

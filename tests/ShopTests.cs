@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -55,6 +56,15 @@ public class ShopTests
 		Assert.Equal(1, Owned(h, 101));
 		Assert.Equal(100, Me(h).GetInt("gold"));
 
+		// two taps on sell in one frame sell once
+		lock (h.Server.m_lock) h.Server.Slots(Me(h)).Add(new[] { 101, 2 });
+		h.Run("tap " + inv + "Panel_list/Table/Item_파워 드릴");
+		h.Run("tap " + det + "BtnSell");
+		h.Find(det + "BtnSell").SendMessage("OnClick");
+		h.Find(det + "BtnSell").SendMessage("OnClick");
+		Assert.True(h.RunUntil(() => !Has(h, det.TrimEnd('/'))), h.Show());
+		Assert.Equal((2, 150), (Owned(h, 101), Me(h).GetInt("gold")));
+
 		// the server's stack shrank after the detail opened: selling more than owned fails
 		h.Run("tap " + inv + "Panel_list/Table/Item_미사일");
 		lock (h.Server.m_lock) h.Server.Slots(Me(h)).RemoveAll(s => s[0] == 102);
@@ -62,7 +72,7 @@ public class ShopTests
 		h.Run("tap " + det + "BtnSell");
 		Assert.True(h.RunUntil(() => Has(h, det + "PopupOk(Clone)")), h.Show());
 		Assert.Equal(STM.I.Trans("판매할 아이템의 수량이 부족합니다."), h.LabelText(det + "PopupOk(Clone)/Label_text"));
-		Assert.Equal(100, Me(h).GetInt("gold"));
+		Assert.Equal(150, Me(h).GetInt("gold"));
 	}
 
 	[Fact]
@@ -71,8 +81,19 @@ public class ShopTests
 		using var h = Lobby();
 		const string shop = PP + "PopupShop(Clone)/";
 		const string drill = shop + "Panel_shop0/Table/Item_파워 드릴/";
-		h.Run("open PopupShop");
+		// the package tab is picked while the shop fades in, and its list arrives before the fade ends
+		Commands.FramesAfter = 0;
+		try
+		{
+			h.Run("open PopupShop");
+			h.Frames(1);
+			h.Run("tap " + shop + "Tab 2");
+		}
+		finally { Commands.FramesAfter = 30; }
+		Thread.Sleep(300);
+		h.Frames(1);
 		Assert.True(h.RunUntil(() => Has(h, drill.TrimEnd('/'))), h.Show() + h.Output);
+		h.Run("tap " + shop + "Tab 0");
 		Assert.Equal("3", h.LabelText(drill + "Sprite_보유백판/Label_개수"));
 		Assert.Equal("100", h.LabelText(drill + "Sprite_금액백판/Label_금액"));
 		Assert.Equal("icon_gold", h.Get<UISprite>(drill + "Sprite_금액백판/Sprite_아이콘").spriteName);
@@ -81,8 +102,10 @@ public class ShopTests
 
 		SetMoney(h, "gold", 150);
 		h.Run("tap " + drill.TrimEnd('/'));
-		h.Run("tap " + shop + "PopupOk(Clone)/BtnOk");
-		Assert.True(h.RunUntil(() => h.Output.Contains("FlyItem: 101")), h.Output);
+		h.Find(shop + "PopupOk(Clone)/BtnOk").SendMessage("OnClick");
+		// another row picked before the reply asks nothing
+		h.Find(shop + "Panel_shop0/Table/Item_미사일").SendMessage("OnClick");
+		Assert.True(h.RunUntil(() => h.Output.Contains("FlyItem: 101") && !Has(h, shop + "PopupOk(Clone)")), h.Show() + h.Output);
 		Assert.Equal("4", h.LabelText(drill + "Sprite_보유백판/Label_개수"));
 		Assert.Equal(50, Me(h).GetInt("gold"));
 
@@ -106,6 +129,7 @@ public class ShopTests
 		const string det = shop + "PopupShopDetail(Clone)/";
 		h.Run("tap " + p2);
 		Assert.Equal("상자 패키지", h.LabelText(det + "Label_name"));
+		Assert.Equal(("150", "[s]750"), (h.LabelText(det + "Label_price"), h.LabelText(det + "Label_price_del")));
 		Assert.True(Has(h, det + "Panel_list/Table/Item_행운 상자") && Has(h, det + "Panel_list/Table/Item_랭킹 티켓"), h.Show(det));
 		SetMoney(h, "gold", 150);
 		h.Run("tap " + det + "BtnBuy");
