@@ -97,7 +97,7 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 
     private int m_rank = -1;
 
-	private int ss = 1;
+	private int m_test_save_value = 1;
 
     private bool loadGameScene = false;
 
@@ -135,27 +135,27 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
             catch (Exception)
             {
             }
-            DateTime d = new DateTime(ticks);
-            DateTime dateTime = DateTime.Now;
-            DateTime dateTime2 = GetNearDayOfWeek(DayOfWeek.Wednesday, 12, 30);
-            DateTime dateTime3 = GetNearDayOfWeek(DayOfWeek.Saturday, 12, 30);
-            if (d <= dateTime)
+            DateTime lastWeek = new DateTime(ticks);
+            DateTime date = DateTime.Now;
+            DateTime wednesday = GetNearDayOfWeek(DayOfWeek.Wednesday, 12, 30);
+            DateTime saturday = GetNearDayOfWeek(DayOfWeek.Saturday, 12, 30);
+            if (lastWeek <= date)
             {
-                dateTime = ((dateTime2 < dateTime3) ? dateTime2 : dateTime3);
-                DateTime d2 = new DateTime(dateTime.Year, dateTime.Month, dateTime.Day, 12, 30, 0);
+                date = ((wednesday < saturday) ? wednesday : saturday);
+                DateTime nextWeek = new DateTime(date.Year, date.Month, date.Day, 12, 30, 0);
                 if (ticks <= 0)
                 {
-                    Dictionary<string, string> dictionary = new Dictionary<string, string>();
-                    dictionary.Add("last_week", d2.Ticks.ToString());
-                    StartCoroutine(Net_ST.I.OFF_Save(dictionary));
+                    Dictionary<string, string> saveData = new Dictionary<string, string>();
+                    saveData.Add("last_week", nextWeek.Ticks.ToString());
+                    StartCoroutine(Net_ST.I.OFF_Save(saveData));
                 }
                 else
                 {
-                    Dictionary<string, string> dictionary2 = new Dictionary<string, string>();
-                    dictionary2.Add("last_week", d2.Ticks.ToString());
+                    Dictionary<string, string> saveData = new Dictionary<string, string>();
+                    saveData.Add("last_week", nextWeek.Ticks.ToString());
                     Singleton<GameManager>.Instance.GetStar(100);
                     STM.I.PopupOk(this, m_PopupParent.transform, STM.I.Trans("보상 받기"), 100 + " " + STM.I.Trans("별"), null, null);
-                    StartCoroutine(Net_ST.I.OFF_Save(dictionary2));
+                    StartCoroutine(Net_ST.I.OFF_Save(saveData));
                 }
             }
         }));
@@ -197,8 +197,7 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 		{
 		case MSG_TYPE.MAIL_ADMIN:
 		{
-			string text = _msg.NextToken();
-			if (text == "ok")
+			if (_msg.NextToken() == "ok")
 			{
 				STM.I.PopupOk(this, this.m_PopupParent.transform, "문의메일 발송성공", "빠른시일내 답변 드리겠습니다.", null, null);
 			}
@@ -275,15 +274,11 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 
     public void HideMainScene()
 	{
-		GameObject[] hideFromOriginal = HideFromOriginal;
-		for (int i = 0; i < hideFromOriginal.Length; i++)
+		for (int i = 0; i < HideFromOriginal.Length; i++)
 		{
-			GameObject gameObject = hideFromOriginal[i];
-			gameObject.SetActive(false);
+			HideFromOriginal[i].SetActive(false);
 		}
 	}
-
-    private static Dictionary<string, int> mq;
 
     public void CallBack(string _type)
     {
@@ -292,11 +287,7 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
         {
             return;
         }
-        string text = _type.Split(new char[]
-        {
-            '|'
-        })[0];
-        switch (text)
+        switch (_type.Split('|')[0])
         {
             case "ok_추천게임창닫음":
                 STD.I.m_isView_MainOthergame = VIEW_STATE.OPENED;
@@ -325,9 +316,9 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
                 return;
             case "ok_건의한다":
                 {
-                    string text2 = _type.Substring(_type.IndexOf('|') + 1);
-                    Debug.Log("내용전달 : " + text2);
-                    Net_ST.I.Call_MailAdmin(this, "건의합니다", text2, "신고");
+                    string _text = _type.Substring(_type.IndexOf('|') + 1);
+                    Debug.Log("내용전달 : " + _text);
+                    Net_ST.I.Call_MailAdmin(this, "건의합니다", _text, "신고");
                     return;
                 }
             case "ok_닉네임변경_입력":
@@ -335,18 +326,18 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
                 return;
             case "ok_닉네임변경_요청":
                 {
-                    string text3 = _type.Substring(_type.IndexOf('|') + 1);
-                    if (text3.Length > 10 || text3.Length < 2)
+                    string _nick = _type.Substring(_type.IndexOf('|') + 1);
+                    if (_nick.Length > 10 || _nick.Length < 2)
                     {
                         STM.I.PopupText(this, this.m_PopupParent.transform, "CallBack", "ok_닉네임변경_요청", "닉네임 설정", string.Empty, "잘못된 닉네임입니다. (2~10 글자)", false);
                     }
-                    else if (NickNameChecker.badNameCheck(text3))
+                    else if (NickNameChecker.badNameCheck(_nick))
                     {
                         STM.I.PopupOk(this, Singleton<GameManager>.Instance.PopupParent(), "닉네임 설정", "금지된 단어를 사용한 닉네임입니다.", null, null);
                     }
                     else
                     {
-                        StartCoroutine(Call_NickChange(text3));
+                        StartCoroutine(Call_NickChange(_nick));
                     }
                     return;
                 }
@@ -431,7 +422,7 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 
 	private IEnumerator TapjoyCheck()
 	{
-		G.EventSystem.RegisterListener<OnSpendTapjoyCurrency>(new Action<OnSpendTapjoyCurrency>(this.OnSpendTapjoyCurrency));
+		G.EventSystem.RegisterListener<OnSpendTapjoyCurrency>(this.OnSpendTapjoyCurrency);
 		G.TapjoyManager.Check();
 		G.EventSystem.UnregisterListenerAll(this);
 		yield return null;
@@ -439,13 +430,13 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 
 	private void OnSpendTapjoyCurrency(OnSpendTapjoyCurrency e)
 	{
-		string text = "광고 보상";
-		string text2 = string.Format("{0} " + STM.I.Trans("별"), e.Balance);
+		string _title = "광고 보상";
+		string _message = string.Format("{0} " + STM.I.Trans("별"), e.Balance);
 		Net_ST.I.Call_PrivateValAdd(this, "gem", e.Balance);
 		Net_ST.I.Call_InvenMoney(this);
-		Debug.Log(text + " :: " + text2);
-		GameObject gameObject = STM.I.PopupOk(this, this.m_PopupParent.transform, text, text2, null, null);
-		gameObject.GetComponent<UIPanel>().depth += 100;
+		Debug.Log(_title + " :: " + _message);
+		GameObject _popup = STM.I.PopupOk(this, this.m_PopupParent.transform, _title, _message, null, null);
+		_popup.GetComponent<UIPanel>().depth += 100;
 	}
 
 	private IEnumerator WaitFiveStar()
@@ -488,19 +479,19 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 
     private void Update()
     {
-        bool flag = Net_ST.I.IsConnect();
-        if (flag && !this.m_lastConnectState && this.m_UI_SATATE == UI_STATE.READY_TOUCH)
+        bool isConnect = Net_ST.I.IsConnect();
+        if (isConnect && !this.m_lastConnectState && this.m_UI_SATATE == UI_STATE.READY_TOUCH)
         {
             Net_ST.I.Call_InvenMoney(null);
         }
-        this.m_lastConnectState = flag;
+        this.m_lastConnectState = isConnect;
         if (this.m_rank != STD.I.PLAYING_RANK)
         {
             this.m_rank_now.text = (this.m_rank = STD.I.PLAYING_RANK) + "st";
         }
         if (this.m_PopupParent.transform.childCount == 0)
         {
-            if ((int)this.m_UI_SATATE > 1 && (int)this.m_UI_SATATE < 9 && !Net_ST.I.IsConnect())
+            if (this.m_UI_SATATE > DrillerMainScene.UI_STATE.CHECK_POLICY && this.m_UI_SATATE < DrillerMainScene.UI_STATE.READY_TOUCH && !Net_ST.I.IsConnect())
             {
                 if (UnityEngine.Debug.isDebugBuild)
                 {
@@ -555,7 +546,7 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
                 }
                 if (this.m_PopupParent.transform.childCount == 0)
                 {
-                    GameObject gameObject = STM.I.PopupExit(this, this.m_PopupParent.transform, "게임 종료", "게임을 종료 하시겠습니까?", "CallBack", "ok_게임종료", "CallBack", "ok_게임종료취소", ScriptPopupExit.POPUP_TYPE.EXIT);
+                    STM.I.PopupExit(this, this.m_PopupParent.transform, "게임 종료", "게임을 종료 하시겠습니까?", "CallBack", "ok_게임종료", "CallBack", "ok_게임종료취소", ScriptPopupExit.POPUP_TYPE.EXIT);
                 }
             }
             if (STD.I.m_myNick != this.m_nickname.text)
@@ -573,17 +564,15 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 		string _s_id = Net_ST.I.LOADTEXT("SOCIAL_ID", string.Empty);
 		if (string.IsNullOrEmpty(_s_type))
 		{
-			string text = Net_ST.I.LOADTEXT("LOGIN_UID", string.Empty);
-			if (!string.IsNullOrEmpty(text))
+			if (!string.IsNullOrEmpty(Net_ST.I.LOADTEXT("LOGIN_UID", string.Empty)))
 			{
 				Debug.LogWarning("Check_Login_Social 진행중에 소셜이 빈값이라 조인하려했지만 게스트계정이발견되어 로그인으로 이동");
 				this.SetState(DrillerMainScene.UI_STATE.CHECK_LOGIN);
 				yield break;
 			}
-			RuntimePlatform platform = Application.platform;
-			if (platform != RuntimePlatform.Android)
+			if (Application.platform != RuntimePlatform.Android)
 			{
-				if (platform == RuntimePlatform.IPhonePlayer)
+				if (Application.platform == RuntimePlatform.IPhonePlayer)
 				{
 					if (!G.Platform.IsAuth(ServiceType.GameCenter))
 					{
@@ -636,10 +625,9 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 		else
 		{
 			string _apkType = string.Empty;
-			RuntimePlatform platform2 = Application.platform;
-			if (platform2 != RuntimePlatform.Android)
+			if (Application.platform != RuntimePlatform.Android)
 			{
-				if (platform2 != RuntimePlatform.IPhonePlayer)
+				if (Application.platform != RuntimePlatform.IPhonePlayer)
 				{
 					_apkType = "pc_web";
 				}
@@ -666,14 +654,7 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 				}
 				else
 				{
-					Debug.LogError(string.Concat(new object[]
-					{
-						"네트워크 에러 Check_Login_2: ",
-						_result.m_netType,
-						"[",
-						_result.m_msg_sand,
-						"]"
-					}));
+					Debug.LogError("네트워크 에러 Check_Login_2: " + _result.m_netType + "[" + _result.m_msg_sand + "]");
 					STM.I.Default_Event(this, this.m_PopupParent.transform, _result.m_netType, _result.m_msg_receive);
 					STM.I.PopupOk(this, this.m_PopupParent.transform, "소셜 로그인 실패", "게임을 재시작 합니다.", "CallBack", "ok_로고로이동");
 				}
@@ -684,9 +665,9 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 				_result.m_msg_receive.Skip(4);
 				STD.I.m_myNick = _result.m_msg_receive.NextToken();
 				_result.m_msg_receive.Skip(6);
-				string text2 = _result.m_msg_receive.NextToken();
-				this.m_MailCount.SetActive(text2 != "0");
-				this.m_MailCount.transform.Find("Label").GetComponent<UILabel>().text = text2;
+				string _newMail = _result.m_msg_receive.NextToken();
+				this.m_MailCount.SetActive(_newMail != "0");
+				this.m_MailCount.transform.Find("Label").GetComponent<UILabel>().text = _newMail;
 				this.SetState(DrillerMainScene.UI_STATE.CHECK_OTHRTGAME);
 			}
 		}
@@ -721,10 +702,9 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 		string _s_id = Net_ST.I.LOADTEXT("SOCIAL_ID", string.Empty);
 		SocialInfo _info = new SocialInfo();
 		bool _is_LinkNow = false;
-		RuntimePlatform platform = Application.platform;
-		if (platform != RuntimePlatform.Android)
+		if (Application.platform != RuntimePlatform.Android)
 		{
-			if (platform == RuntimePlatform.IPhonePlayer)
+			if (Application.platform == RuntimePlatform.IPhonePlayer)
 			{
 				if (!G.Platform.IsAuth(ServiceType.GameCenter))
 				{
@@ -788,28 +768,21 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 				}
 				else
 				{
-					Debug.LogError(string.Concat(new object[]
-					{
-						"네트워크 에러 Check_Social: ",
-						_result.m_netType,
-						"[",
-						_result.m_msg_sand,
-						"]"
-					}));
+					Debug.LogError("네트워크 에러 Check_Social: " + _result.m_netType + "[" + _result.m_msg_sand + "]");
 					STM.I.Default_Event(this, this.m_PopupParent.transform, _result.m_netType, _result.m_msg_receive);
 				}
 			}
 			else
 			{
-				string text = _result.m_msg_receive.NextToken();
-				if (text == "ok")
+				string _msg = _result.m_msg_receive.NextToken();
+				if (_msg == "ok")
 				{
 					Net_ST.I.SAVETEXT("SOCIAL_TYPE", _s_type);
 					Net_ST.I.SAVETEXT("SOCIAL_ID", _s_id);
 				}
 				else
 				{
-					Debug.Log("소셜 연결 실패:" + text);
+					Debug.Log("소셜 연결 실패:" + _msg);
 				}
 			}
 		}
@@ -838,14 +811,7 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 		yield return base.StartCoroutine(Net_ST.I.Receive_Coroutine(this, _result));
 		if (_result.IsError != MSG_TYPE.NONE)
 		{
-			Debug.LogError(string.Concat(new object[]
-			{
-				"네트워크 에러 Check_PrivateVal_FOR_TEST: ",
-				_result.m_netType,
-				"[",
-				_result.m_msg_sand,
-				"]"
-			}));
+			Debug.LogError("네트워크 에러 Check_PrivateVal_FOR_TEST: " + _result.m_netType + "[" + _result.m_msg_sand + "]");
 			STM.I.Default_Event(this, this.m_PopupParent.transform, _result.m_netType, _result.m_msg_receive);
 		}
 		else
@@ -864,14 +830,7 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 		yield return base.StartCoroutine(Net_ST.I.Receive_Coroutine(this, _result));
 		if (_result.IsError != MSG_TYPE.NONE)
 		{
-			Debug.LogError(string.Concat(new object[]
-			{
-				"네트워크 에러 Check_PrivateVal_FOR_TEST: ",
-				_result.m_netType,
-				"[",
-				_result.m_msg_sand,
-				"]"
-			}));
+			Debug.LogError("네트워크 에러 Check_PrivateVal_FOR_TEST: " + _result.m_netType + "[" + _result.m_msg_sand + "]");
 			STM.I.PopupOk(this, this.m_PopupParent.transform, "닉네임 설정", "중복된 닉네임입니다.", null, null);
 		}
 		else
@@ -882,21 +841,12 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 			_data.Add("nick", STD.I.m_myNick);
             StartCoroutine(Net_ST.I.OFF_Load(_data, delegate
 			{
-				string text = "[닉네임이 제대로 저장되었나, 확인해보세요]";
-				foreach (string text2 in _data.Keys)
+				string _log = "[닉네임이 제대로 저장되었나, 확인해보세요]";
+				foreach (string _key in _data.Keys)
 				{
-					string text3 = text;
-					text = string.Concat(new string[]
-					{
-						text3,
-						"  [",
-						text2,
-						":",
-						_data[text2],
-						"]"
-					});
+					_log += ("  [" + _key + ":" + _data[_key] + "]");
 				}
-				Debug.LogWarning(text);
+				Debug.LogWarning(_log);
 			}));
 		}
 		yield break;
@@ -940,31 +890,27 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 
 	public void Show_FiveStar()
 	{
-		string text = Net_ST.I.LOADTEXT("FIVE_STAR_VIEW", "0");
-		if (text == "end")
+		string _val = Net_ST.I.LOADTEXT("FIVE_STAR_VIEW", "0");
+		if (_val == "end")
 		{
 			this.CallBack("ok_별점평가종료");
 		}
 		else
 		{
-			int num = 0;
-			if (int.TryParse(text, out num))
+			int _count = 0;
+			if (int.TryParse(_val, out _count))
 			{
-				Net_ST m = Net_ST.I;
-				string text2 = "FIVE_STAR_VIEW";
-				int num2 = num + 1;
-				num = num2;
-				m.SAVETEXT(text2, num2.ToString());
-				if (num == 5)
+				Net_ST.I.SAVETEXT("FIVE_STAR_VIEW", (++_count).ToString());
+				if (_count == 5)
 				{
-					GameObject gameObject = this.Make_Popup(this.m_PopupFiveStar, false);
-					if (gameObject != null)
+					GameObject _popup = this.Make_Popup(this.m_PopupFiveStar, false);
+					if (_popup != null)
 					{
-						gameObject.GetComponent<ScriptPopupFiveStar>().Init_Callback(this, "CallBack", "ok_별점평가종료");
+						_popup.GetComponent<ScriptPopupFiveStar>().Init_Callback(this, "CallBack", "ok_별점평가종료");
 					}
 					return;
 				}
-				else if (num > 5)
+				else if (_count > 5)
 				{
 					Net_ST.I.SAVETEXT("FIVE_STAR_VIEW", "0");
 				}
@@ -1053,12 +999,12 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 		{
 			return;
 		}
-		GameObject gameObject = this.Make_Popup(this.m_PopupShop, false);
-		if (gameObject == null)
+		GameObject _popup = this.Make_Popup(this.m_PopupShop, false);
+		if (_popup == null)
 		{
 			return;
 		}
-		gameObject.GetComponent<ScriptPopupShopLite>().Link_Label(this.m_Gem);
+		_popup.GetComponent<ScriptPopupShopLite>().Link_Label(this.m_Gem);
 	}
 
 	public void Show_Option()
@@ -1086,12 +1032,12 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 		{
 			return;
 		}
-		GameObject gameObject = this.Make_Popup(this.m_PopupGacha, false);
-		if (gameObject == null)
+		GameObject _popup = this.Make_Popup(this.m_PopupGacha, false);
+		if (_popup == null)
 		{
 			return;
 		}
-        gameObject.GetComponent<ScriptPopupGacha>().Init("동영상 뽑기", "normal");
+        _popup.GetComponent<ScriptPopupGacha>().Init("동영상 뽑기", "normal");
     }
 
 	public void Show_Gacha_Time()
@@ -1140,14 +1086,7 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
         yield return base.StartCoroutine(Net_ST.I.Receive_Coroutine(this, _result));
 		if (_result.IsError != MSG_TYPE.NONE)
 		{
-			Debug.LogError(string.Concat(new object[]
-			{
-				"네트워크 에러 Dec_Heart2: ",
-				_result.m_netType,
-				"[",
-				_result.m_msg_sand,
-				"]"
-			}));
+			Debug.LogError("네트워크 에러 Dec_Heart2: " + _result.m_netType + "[" + _result.m_msg_sand + "]");
 			STM.I.Default_Event(this, base.transform, _result.m_netType, _result.m_msg_receive);
 		}
 		else
@@ -1170,12 +1109,12 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 		}
 		else
 		{
-			GameObject gameObject = this.Make_Popup(this.m_PopupRanking, false);
-			if (gameObject == null)
+			GameObject _popup = this.Make_Popup(this.m_PopupRanking, false);
+			if (_popup == null)
 			{
 				return;
 			}
-			gameObject.GetComponent<ScriptPopupRanking>().Init("주간 랭킹", "score_week");
+			_popup.GetComponent<ScriptPopupRanking>().Init("주간 랭킹", "score_week");
 		}
 	}
 
@@ -1225,50 +1164,28 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
         {
             STD.I.m_myNick = _data["nick"];
             Net_ST.I.INVEN_GEM = int.Parse(_data["gem"]);
-            string text = "[GET]";
-            foreach (string text2 in _data.Keys)
+            string _log = "[GET]";
+            foreach (string _key in _data.Keys)
             {
-                string text3 = text;
-                text = string.Concat(new object[]
-                {
-                text3,
-                "  [",
-                text2,
-                ":",
-                _data[text2],
-                "]"
-                });
+                _log += ("  [" + _key + ":" + _data[_key] + "]");
             }
-            UnityEngine.Debug.LogWarning(text);
+            UnityEngine.Debug.LogWarning(_log);
         }));
     }
 
     public void Show_Test_OffLine_SET()
     {
         Dictionary<string, string> _data = new Dictionary<string, string>();
-        Dictionary<string, string> dictionary = _data;
-        string key = "gem";
-        int num = this.ss + 1;
-        this.ss = num;
-        dictionary.Add(key, num.ToString());
-        _data.Add("gold", this.ss.ToString());
+        _data.Add("gem", (++this.m_test_save_value).ToString());
+        _data.Add("gold", this.m_test_save_value.ToString());
         StartCoroutine(Net_ST.I.OFF_Save(_data, delegate
         {
-            string text = "[SET]";
-            foreach (string text2 in _data.Keys)
+            string _log = "[SET]";
+            foreach (string _key in _data.Keys)
             {
-                string text3 = text;
-                text = string.Concat(new object[]
-                {
-                text3,
-                "  [",
-                text2,
-                ":",
-                _data[text2],
-                "]"
-                });
+                _log += ("  [" + _key + ":" + _data[_key] + "]");
             }
-            UnityEngine.Debug.LogWarning(text);
+            UnityEngine.Debug.LogWarning(_log);
         }));
     }
 
@@ -1322,9 +1239,9 @@ public class DrillerMainScene : MonoBehaviour, MonoBehaviour_Event
 			}
 			return null;
 		}
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(_Prefab, this.m_PopupParent.transform, false);
-		gameObject.SetActive(true);
-		return gameObject;
+		GameObject _win = UnityEngine.Object.Instantiate<GameObject>(_Prefab, this.m_PopupParent.transform, false);
+		_win.SetActive(true);
+		return _win;
 	}
 
 	private void OnDestroy()
