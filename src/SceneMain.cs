@@ -152,16 +152,16 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
             case "ok_문의한다":
                 break;
             case "ok_건의한다":
-                string iii = _type.Substring(_type.IndexOf('|') + 1);
-                Debug.Log("내용전달 : " + iii);
-                Net_ST.I.Call_MailAdmin(this, "건의합니다", iii, "신고");
+                string _text = _type.Substring(_type.IndexOf('|') + 1);
+                Debug.Log("내용전달 : " + _text);
+                Net_ST.I.Call_MailAdmin(this, "건의합니다", _text, "신고");
                 break;
             case "ok_닉네임변경_입력":
                 STM.I.PopupText(this, m_PopupParent.transform, "CallBack", "ok_닉네임변경_요청", "닉네임 설정", string.Empty, "변경할 닉네임");
                 break;
             case "ok_닉네임변경_요청":
-                string iii2 = _type.Substring(_type.IndexOf('|') + 1);
-                StartCoroutine(Call_NickChange(iii2));
+                string _nick = _type.Substring(_type.IndexOf('|') + 1);
+                StartCoroutine(Call_NickChange(_nick));
                 break;
             case "ok_약관동의":
                 STD.I.m_isView_MainPolicy = VIEW_STATE.OPENED;
@@ -275,7 +275,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
     }
     void Check_Online()
     {
-        if ((int)m_UI_SATATE > (int)UI_STATE.CHECK_POLICY && (int)m_UI_SATATE < (int)UI_STATE.READY_TOUCH)
+        if (m_UI_SATATE > UI_STATE.CHECK_POLICY && m_UI_SATATE < UI_STATE.READY_TOUCH)
         {
             if (!Net_ST.I.IsConnect())
             {
@@ -1096,7 +1096,7 @@ public class SceneMain : MonoBehaviour, MonoBehaviour_Event
             }
         }
         //팝업창이 생성되지 않았을때만 만든다.
-        GameObject _win = (GameObject)Instantiate(_Prefab);
+        GameObject _win = Instantiate(_Prefab);
         _win.SetActive(true);
         _win.transform.parent = m_PopupParent.transform;
         _win.transform.localScale = m_PopupParent.transform.localScale;

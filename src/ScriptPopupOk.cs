@@ -40,14 +40,14 @@ public class ScriptPopupOk : MonoBehaviour
 			this.m_Ok_return = _Ok_return;
 			// The handler method must take one parameter. That parameter is bound to the
 			// m_Ok_return field, so it receives the field's value at click time.
-			EventDelegate item = new EventDelegate(_sender, _Ok_method);
-			item.parameters[0].obj = base.gameObject.GetComponent<ScriptPopupOk>();
-			item.parameters[0].field = "m_Ok_return";
-			EventDelegate.Add(this.m_BtnOk.GetComponent<UIButton>().onClick, item);
+			EventDelegate okEvent = new EventDelegate(_sender, _Ok_method);
+			okEvent.parameters[0].obj = base.gameObject.GetComponent<ScriptPopupOk>();
+			okEvent.parameters[0].field = "m_Ok_return";
+			EventDelegate.Add(this.m_BtnOk.GetComponent<UIButton>().onClick, okEvent);
 			// OK, the close button and a tap on the shadow all fire the same handler, so every way
 			// out reports m_Ok_return.
-			EventDelegate.Add(this.m_BtnClose.GetComponent<UIButton>().onClick, item);
-			EventDelegate.Add(this.m_sprite_shadow.GetComponent<UIEventTrigger>().onClick, item);
+			EventDelegate.Add(this.m_BtnClose.GetComponent<UIButton>().onClick, okEvent);
+			EventDelegate.Add(this.m_sprite_shadow.GetComponent<UIEventTrigger>().onClick, okEvent);
 		}
 		// Cancel is hidden below, so OK is stretched to ±115 from its anchors to fill the space.
 		this.m_BtnOk.GetComponent<UISprite>().leftAnchor.absolute = -115;
@@ -78,19 +78,19 @@ public class ScriptPopupOk : MonoBehaviour
 		{
 			this.m_Ok_return = _Yes_return;
 			this.m_Cancel_return = _No_return;
-			EventDelegate item = new EventDelegate(_sender, _Yes_method);
-			item.parameters[0].obj = base.gameObject.GetComponent<ScriptPopupOk>();
-			item.parameters[0].field = "m_Ok_return";
-			EventDelegate.Add(this.m_BtnOk.GetComponent<UIButton>().onClick, item);
+			EventDelegate okEvent = new EventDelegate(_sender, _Yes_method);
+			okEvent.parameters[0].obj = base.gameObject.GetComponent<ScriptPopupOk>();
+			okEvent.parameters[0].field = "m_Ok_return";
+			EventDelegate.Add(this.m_BtnOk.GetComponent<UIButton>().onClick, okEvent);
 			// Without a no handler, cancel, close and shadow taps run nothing.
 			if (_No_method != null)
 			{
-				EventDelegate item2 = new EventDelegate(_sender, _No_method);
-				item2.parameters[0].obj = base.gameObject.GetComponent<ScriptPopupOk>();
-				item2.parameters[0].field = "m_Cancel_return";
-				EventDelegate.Add(this.m_BtnCancel.GetComponent<UIButton>().onClick, item2);
-				EventDelegate.Add(this.m_BtnClose.GetComponent<UIButton>().onClick, item2);
-				EventDelegate.Add(this.m_sprite_shadow.GetComponent<UIEventTrigger>().onClick, item2);
+				EventDelegate cancelEvent = new EventDelegate(_sender, _No_method);
+				cancelEvent.parameters[0].obj = base.gameObject.GetComponent<ScriptPopupOk>();
+				cancelEvent.parameters[0].field = "m_Cancel_return";
+				EventDelegate.Add(this.m_BtnCancel.GetComponent<UIButton>().onClick, cancelEvent);
+				EventDelegate.Add(this.m_BtnClose.GetComponent<UIButton>().onClick, cancelEvent);
+				EventDelegate.Add(this.m_sprite_shadow.GetComponent<UIEventTrigger>().onClick, cancelEvent);
 			}
 		}
 		this.m_titleLabel.GetComponent<UILabel>().text = _title;
@@ -117,8 +117,7 @@ public class ScriptPopupOk : MonoBehaviour
 
 	private void Update()
 	{
-		ScriptPopupOk.UI_STATE uI_SATATE = this.m_UI_SATATE;
-		if (uI_SATATE == ScriptPopupOk.UI_STATE.CREATED)
+		if (this.m_UI_SATATE == ScriptPopupOk.UI_STATE.CREATED)
 		{
 			// Input waits until the shadow fade-in tween has finished and disabled itself.
 			if (!this.m_sprite_shadow.GetComponent<TweenAlpha>().isActiveAndEnabled)

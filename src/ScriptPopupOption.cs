@@ -73,21 +73,20 @@ public class ScriptPopupOption : MonoBehaviour, MonoBehaviour_Event
 		case ScriptPopupOption.UI_STATE.READY_TOUCH:
 			break;
 		}
-		int num = 0;
-		RuntimePlatform platform = Application.platform;
+		int _version = 0;
 		// Every platform other than iOS, the editor included, shows the Google build number.
-		if (platform != RuntimePlatform.IPhonePlayer)
+		if (Application.platform != RuntimePlatform.IPhonePlayer)
 		{
-			num = G.BuildSettings.ApkVersion_GOOGLE;
+			_version = G.BuildSettings.ApkVersion_GOOGLE;
 		}
 		else
 		{
-			num = G.BuildSettings.ApkVersion_APPLE;
+			_version = G.BuildSettings.ApkVersion_APPLE;
 		}
 		if (versionNo != null)
 		{
 			// This is rebuilt every frame and reads, for example, "Ver.1(sv.42)".
-			versionNo.text = "Ver." + 1.ToString() + "(sv." + num.ToString() + ")";
+			versionNo.text = "Ver.1(sv." + _version.ToString() + ")";
 		}
 		if (this.m_UI_SATATE == ScriptPopupOption.UI_STATE.READY_TOUCH && STM.I.Is_PRESS_BACK(this))
 		{
@@ -103,11 +102,7 @@ public class ScriptPopupOption : MonoBehaviour, MonoBehaviour_Event
 	{
 		Debug.Log("CallBack: " + _type);
 		// Callback strings are '|'-separated, and the first field picks the case.
-		string text = _type.Split(new char[]
-		{
-			'|'
-		})[0];
-		switch (text)
+		switch (_type.Split('|')[0])
 		{
 		case "ok_소셜_연동실패":
 			STM.I.PopupOk(this, base.transform, "연결 실패", "소셜 연동에 실패했습니다.", null, null);
@@ -121,19 +116,13 @@ public class ScriptPopupOption : MonoBehaviour, MonoBehaviour_Event
 			Net_ST.I.Call_Logout(this);
 			// This case needs the form key|type|id. With fewer fields this index throws after the
 			// logout has already been called.
-			string text2 = _type.Split(new char[]
-			{
-				'|'
-			})[1];
-			string text3 = _type.Split(new char[]
-			{
-				'|'
-			})[2];
+			string _s_type = _type.Split('|')[1];
+			string _s_id = _type.Split('|')[2];
 			// Both type and id must be present, otherwise the previously saved social keys stay.
-			if (!string.IsNullOrEmpty(text2) && !string.IsNullOrEmpty(text3))
+			if (!string.IsNullOrEmpty(_s_type) && !string.IsNullOrEmpty(_s_id))
 			{
-				Net_ST.I.SAVETEXT("SOCIAL_TYPE", text2);
-				Net_ST.I.SAVETEXT("SOCIAL_ID", text3);
+				Net_ST.I.SAVETEXT("SOCIAL_TYPE", _s_type);
+				Net_ST.I.SAVETEXT("SOCIAL_ID", _s_id);
 			}
 			// The social keys are saved before the game moves to CiScene.
 			SceneManager.LoadScene("CiScene");
@@ -167,58 +156,34 @@ public class ScriptPopupOption : MonoBehaviour, MonoBehaviour_Event
 
 	public void Button_Support()
 	{
-		string text = string.Empty;
-		string text2 = string.Empty;
-		string text3 = Net_ST.I.LOADTEXT("LOGIN_UID", string.Empty);
-		if (string.IsNullOrEmpty(text3))
+		string _subject = string.Empty;
+		string _body = string.Empty;
+		string _user_id = Net_ST.I.LOADTEXT("LOGIN_UID", string.Empty);
+		if (string.IsNullOrEmpty(_user_id))
 		{
 			// Without a stored login UID, the social type and id identify the user. If neither is
 			// stored, this is just " - ".
-			text3 = Net_ST.I.LOADTEXT("SOCIAL_TYPE", string.Empty) + " - " + Net_ST.I.LOADTEXT("SOCIAL_ID", string.Empty);
+			_user_id = Net_ST.I.LOADTEXT("SOCIAL_TYPE", string.Empty) + " - " + Net_ST.I.LOADTEXT("SOCIAL_ID", string.Empty);
 		}
 		if (Application.systemLanguage == SystemLanguage.Korean)
 		{
-			text = this.EscapeURL("버그 리포트 / 기타 문의사항");
+			_subject = this.EscapeURL("버그 리포트 / 기타 문의사항");
 			// The body carries user and device info. The payment receipt line is added only on
 			// Android.
-			text2 = this.EscapeURL(string.Concat(new string[]
-			{
-				"________\n\n유저 ID : ",
-				text3,
-				"\n\n유저 정보: 유저 닉네임 / 이용 국가\n\nDevice Model : ",
-				SystemInfo.deviceModel,
-				"\n\nDevice OS : ",
-				SystemInfo.operatingSystem,
-				"\n\n",
-				(Application.platform != RuntimePlatform.Android) ? string.Empty : "결제 문제: 구글 결제 영수증 번호를 적어주세요.\n\n",
-				"요청 사항: \n\n________"
-			}));
+			_body = this.EscapeURL("________\n\n유저 ID : " + _user_id + "\n\n유저 정보: 유저 닉네임 / 이용 국가\n\nDevice Model : " + SystemInfo.deviceModel
+				+ "\n\nDevice OS : " + SystemInfo.operatingSystem + "\n\n"
+				+ ((Application.platform != RuntimePlatform.Android) ? string.Empty : "결제 문제: 구글 결제 영수증 번호를 적어주세요.\n\n")
+				+ "요청 사항: \n\n________");
 		}
 		else
 		{
-			text = this.EscapeURL("Bug report / Other inquiry");
-			text2 = this.EscapeURL(string.Concat(new string[]
-			{
-				"________\n\n※ Contents in only English writing\n\nUser ID : ",
-				text3,
-				"\n\nUser info: Nickname  / country \n\nDevice Model : ",
-				SystemInfo.deviceModel,
-				"\n\nDevice OS : ",
-				SystemInfo.operatingSystem,
-				"\n\n",
-				(Application.platform != RuntimePlatform.Android) ? string.Empty : "Payment issue: Attach a google wallet receipt number.\n\n",
-				"Requests : \n\n________"
-			}));
+			_subject = this.EscapeURL("Bug report / Other inquiry");
+			_body = this.EscapeURL("________\n\n※ Contents in only English writing\n\nUser ID : " + _user_id + "\n\nUser info: Nickname  / country \n\nDevice Model : " + SystemInfo.deviceModel
+				+ "\n\nDevice OS : " + SystemInfo.operatingSystem + "\n\n"
+				+ ((Application.platform != RuntimePlatform.Android) ? string.Empty : "Payment issue: Attach a google wallet receipt number.\n\n")
+				+ "Requests : \n\n________");
 		}
-		Application.OpenURL(string.Concat(new string[]
-		{
-			"mailto:",
-			this.m_support_mail,
-			"?subject=",
-			text,
-			"&body=",
-			text2
-		}));
+		Application.OpenURL("mailto:" + this.m_support_mail + "?subject=" + _subject + "&body=" + _body);
 	}
 
 	public void Button_Tutorial()
@@ -239,8 +204,7 @@ public class ScriptPopupOption : MonoBehaviour, MonoBehaviour_Event
 		// is only logged; failures are reported by ProcessStartAuth.
 		if (!G.Platform.IsAuth(ServiceType.Facebook))
 		{
-			RuntimePlatform platform = Application.platform;
-			if (platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer)
+			if (Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
 			{
 				yield return base.StartCoroutine(this.ProcessStartAuth(ServiceType.Facebook, delegate(AuthResult result)
 				{
@@ -280,8 +244,7 @@ public class ScriptPopupOption : MonoBehaviour, MonoBehaviour_Event
 				}
 				else
 				{
-					string text = _result.m_msg_receive.NextToken();
-					if (text == "ok")
+					if (_result.m_msg_receive.NextToken() == "ok")
 					{
 						if (!string.IsNullOrEmpty(_s_type) && !string.IsNullOrEmpty(_s_id))
 						{
@@ -329,15 +292,15 @@ public class ScriptPopupOption : MonoBehaviour, MonoBehaviour_Event
 
 	private GameObject Make_Popup(GameObject _Prefab)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(_Prefab);
-		gameObject.SetActive(true);
-		gameObject.transform.parent = base.transform;
-		gameObject.transform.localScale = base.transform.localScale;
+		GameObject _win = UnityEngine.Object.Instantiate<GameObject>(_Prefab);
+		_win.SetActive(true);
+		_win.transform.parent = base.transform;
+		_win.transform.localScale = base.transform.localScale;
 		// The sub-popup is placed one unit nearer the camera and ten panel depths higher, so it
 		// draws over this screen.
-		gameObject.transform.localPosition = base.transform.localPosition + new Vector3(0f, 0f, -1f);
-		gameObject.GetComponent<UIPanel>().depth = base.GetComponent<UIPanel>().depth + 10;
-		return gameObject;
+		_win.transform.localPosition = base.transform.localPosition + new Vector3(0f, 0f, -1f);
+		_win.GetComponent<UIPanel>().depth = base.GetComponent<UIPanel>().depth + 10;
+		return _win;
 	}
 
 	private void ResetState()
