@@ -55,7 +55,7 @@ public class PrefabPool{
 			this.available.Remove(item);
 			this.used.Add(item);
 		} else {
-			item = GameObject.Instantiate (original) as GameObject;
+			item = GameObject.Instantiate (original);
 			numbering ++;
 
 			item.name += "--" + numbering;

@@ -19,7 +19,7 @@ public class ScriptOfflineGuard : MonoBehaviour {
 
     void Start() {
         // 아이콘 생성
-        m_InstantIcon = Instantiate(m_Icon) as GameObject;
+        m_InstantIcon = Instantiate(m_Icon);
         m_InstantIcon.SetActive(false);
 
         m_InstantIcon.transform.parent = transform.parent;

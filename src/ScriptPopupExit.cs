@@ -400,7 +400,7 @@ public class ScriptPopupExit : MonoBehaviour, MonoBehaviour_Event
 				
 				if(m_dicRow.ContainsKey(_key) == false)
 				{
-					GameObject _go = GameObject.Instantiate(m_item_rowObj) as GameObject;
+					GameObject _go = GameObject.Instantiate(m_item_rowObj);
 					_go.name = _key;
 					_go.transform.parent = m_item_table.transform;
 					_go.transform.localScale = m_item_table.transform.localScale;
@@ -423,7 +423,7 @@ public class ScriptPopupExit : MonoBehaviour, MonoBehaviour_Event
 				
 				if(m_3_dicRow.ContainsKey(_key) == false)
 				{
-					GameObject _go = GameObject.Instantiate(m_3_item_rowObj) as GameObject;
+					GameObject _go = GameObject.Instantiate(m_3_item_rowObj);
 					_go.name = _key;
 					_go.transform.parent = m_3_item_table.transform;
 					_go.transform.localScale = m_3_item_table.transform.localScale;

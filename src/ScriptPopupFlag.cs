@@ -110,7 +110,7 @@ public class ScriptPopupFlag : MonoBehaviour, MonoBehaviour_Event
 
             foreach (string spritename in itemList)
             {
-                GameObject item = UnityEngine.GameObject.Instantiate(m_RowBase_item) as GameObject;
+                GameObject item = UnityEngine.GameObject.Instantiate(m_RowBase_item);
                 item.transform.parent = m_lang_item_table.transform;
                 item.transform.localScale = m_lang_item_table.transform.localScale;
 
@@ -129,7 +129,7 @@ public class ScriptPopupFlag : MonoBehaviour, MonoBehaviour_Event
                 {
                     continue;
                 }
-                GameObject item = UnityEngine.GameObject.Instantiate(m_RowBase_item) as GameObject;
+                GameObject item = UnityEngine.GameObject.Instantiate(m_RowBase_item);
                 item.transform.parent = m_lang_item_table.transform;
                 item.transform.localScale = m_lang_item_table.transform.localScale;
 

@@ -122,7 +122,7 @@ public class ScriptPopupGacha : MonoBehaviour, MonoBehaviour_Event
                 // The first token is passed unchanged as the body text of the detail popup.
                 string itemList = _msg.NextToken();
                 Debug.Log(itemList);
-                GameObject detail = Instantiate(m_GachaDetail) as GameObject;
+                GameObject detail = Instantiate(m_GachaDetail);
                 detail.GetComponent<ScriptPopupGachaDetail>().Init(m_gacha_name.text + " 뽑기 결과", itemList);
                 detail.SetActive(true);
                 // The detail popup is parented beside this one rather than under it, so it stays

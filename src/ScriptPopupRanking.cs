@@ -188,10 +188,10 @@ public class ScriptPopupRanking : MonoBehaviour, MonoBehaviour_Event
         // layout from the first token.
         m_reward_info = msg.GetText();
 
-        String temp_1 = msg.NextToken();
+        String count_info = msg.NextToken();
         // Layout: tier count, then condition, value and item list for each tier, then the reset
         // date. A count that cannot be parsed throws out of the method.
-        int reward_count = int.Parse(temp_1);
+        int reward_count = int.Parse(count_info);
         m_listReward.Clear();
         for (int i = 0; i < reward_count; i++)
         {
@@ -199,12 +199,12 @@ public class ScriptPopupRanking : MonoBehaviour, MonoBehaviour_Event
             {
                 reward_obj _obj = new reward_obj();
 
-                String temp_2 = msg.NextToken();
+                String condition = msg.NextToken();
                 _obj.a_val = int.Parse(msg.NextToken());
 
-                String temp_3 = msg.NextToken();
+                String item_list = msg.NextToken();
                 // Entries are "id:count" separated by commas, for example "gold:100,gem:5".
-                string[] reward_items = temp_3.Split(',');
+                string[] reward_items = item_list.Split(',');
                 // Only the first entry that resolves to a table row is used, because the loop
                 // breaks after filling the tier.
                 foreach (var item in reward_items)
@@ -244,7 +244,7 @@ public class ScriptPopupRanking : MonoBehaviour, MonoBehaviour_Event
                     _obj.item_row = index;
 
                     // Condition text that matches no case becomes PER_UP.
-                    switch (temp_2)
+                    switch (condition)
                     {
                         case "A% 이내":
                         default:
@@ -331,7 +331,7 @@ public class ScriptPopupRanking : MonoBehaviour, MonoBehaviour_Event
         for (int i = 0; i < _count; i++) {
             try
             {
-                GameObject _row = (GameObject)Instantiate(m_row_rank);
+                GameObject _row = Instantiate(m_row_rank);
                                 
                 string my_nick = msg.NextToken();
                 // Rank comes from the position in the page, not from the server; for example,
@@ -435,8 +435,8 @@ public class ScriptPopupRanking : MonoBehaviour, MonoBehaviour_Event
     public void Show_RewardList()
     {
         // The detail popup receives the raw rules text, not the parsed list.
-        GameObject _prb = (GameObject)Resources.Load<GameObject>("Prefabs/Ui_Popup/PopupRanking_Detail");
-        GameObject popup_obj = (GameObject)Instantiate(_prb);
+        GameObject _prb = Resources.Load<GameObject>("Prefabs/Ui_Popup/PopupRanking_Detail");
+        GameObject popup_obj = Instantiate(_prb);
 
         popup_obj.GetComponent<ScriptPopupRanking_Detail>().Init("랭킹 보상", m_reward_info);
         

@@ -108,7 +108,7 @@ public class ScriptPopupRanking_Detail : MonoBehaviour
                 // Item list entries are "id:count" separated by commas, for example "gem:5".
                 string[] item_reward = msg.NextToken().Split(',');
 
-                GameObject _row = (GameObject)Instantiate(m_row_info);
+                GameObject _row = Instantiate(m_row_info);
 
                 // Only the first entry that resolves to a table row fills the row, because the
                 // loop breaks after it.

@@ -292,32 +292,32 @@ public class ScriptPopupShop : MonoBehaviour, MonoBehaviour_Event
 			{
 				// Items that are in the price list but missing from the local item table are
 				// logged and skipped.
-				int Design_FindRow_ItemTable = STM.I.Table_FindRow("item", 0, pk.ToString());	
-				if( Design_FindRow_ItemTable == -1 )
+				int item_row = STM.I.Table_FindRow("item", 0, pk.ToString());	
+				if( item_row == -1 )
 				{
 					Debug.LogError("Design_AttachSlot 에러 {서버와 클라간 아이템 테이블 불일치 [id:" + pk + "]}" );
 					continue;
 				}
 				// 화폐 파싱 < 료금우선 보석->금->하트 >
 				int buy_type = 0;
-				int buy_gold = 0;
+				int buy_price = 0;
 
 				// The first positive price wins, in the order gem, gold, heart. For example,
 				// buy_gem 0, buy_gold 500 and buy_heart 3 shows 500 with buy_type 0. An item with
 				// no positive price gets no row.
 				if( (int)DIC_JSON_PRICE_DB[ pk ]["buy_gem"] > 0 )
 				{
-					buy_gold = (int)DIC_JSON_PRICE_DB[ pk ]["buy_gem"];
+					buy_price = (int)DIC_JSON_PRICE_DB[ pk ]["buy_gem"];
 					buy_type = 1;
 				}
 				else if( (int)DIC_JSON_PRICE_DB[ pk ]["buy_gold"] > 0 )
 				{
-					buy_gold = (int)DIC_JSON_PRICE_DB[ pk ]["buy_gold"];
+					buy_price = (int)DIC_JSON_PRICE_DB[ pk ]["buy_gold"];
 					buy_type = 0;
 				}
 				else if( (int)DIC_JSON_PRICE_DB[ pk ]["buy_heart"] > 0 )
 				{
-					buy_gold = (int)DIC_JSON_PRICE_DB[ pk ]["buy_heart"];
+					buy_price = (int)DIC_JSON_PRICE_DB[ pk ]["buy_heart"];
 					buy_type = 2;
 				}
 				else
@@ -326,21 +326,21 @@ public class ScriptPopupShop : MonoBehaviour, MonoBehaviour_Event
 				}
 
 				GameObject go;
-				if( list_type.Contains( STM.I.Table_Text("item",1,Design_FindRow_ItemTable) ) )
+				if( list_type.Contains( STM.I.Table_Text("item",1,item_row) ) )
 				{
-					go = GameObject.Instantiate( m_shop_0_row_item ) as GameObject;
+					go = GameObject.Instantiate( m_shop_0_row_item );
 					go.transform.parent = m_shop_0_item_table.transform;
 					go.transform.localScale = m_shop_0_item_table.transform.localScale;
 				}
 				else
 				{
-					go = GameObject.Instantiate( m_shop_1_row_item ) as GameObject;
+					go = GameObject.Instantiate( m_shop_1_row_item );
 					go.transform.parent = m_shop_1_item_table.transform;
 					go.transform.localScale = m_shop_1_item_table.transform.localScale;
 				}
 
-				string item_name_table 			= STM.I.Table_Text( "item", 4, Design_FindRow_ItemTable );
-				string icon_atlas	= "NguiAtlas/" + STM.I.Table_Text( "item", 2, Design_FindRow_ItemTable );
+				string item_name_table 			= STM.I.Table_Text( "item", 4, item_row );
+				string icon_atlas	= "NguiAtlas/" + STM.I.Table_Text( "item", 2, item_row );
 
 				go.name = "Item_" + item_name_table;
 
@@ -359,13 +359,13 @@ public class ScriptPopupShop : MonoBehaviour, MonoBehaviour_Event
 				go.transform.Find("Sprite_보유백판").Find("Label_개수").GetComponent<UILabel>().text = item_inven.ToString();
 
 				go.transform.Find("Sprite_아이콘").GetComponent<UISprite>().atlas = Resources.Load(icon_atlas,typeof(UIAtlas)) as UIAtlas;
-				go.transform.Find("Sprite_아이콘").GetComponent<UISprite>().spriteName = STM.I.Table_Text( "item", 3, Design_FindRow_ItemTable );
+				go.transform.Find("Sprite_아이콘").GetComponent<UISprite>().spriteName = STM.I.Table_Text( "item", 3, item_row );
 
-				go.transform.Find("Sprite_정보백판").Find("Label_아이템이름").GetComponent<UILabel>().text = STM.I.Table_Text( "item", 4, Design_FindRow_ItemTable );
+				go.transform.Find("Sprite_정보백판").Find("Label_아이템이름").GetComponent<UILabel>().text = STM.I.Table_Text( "item", 4, item_row );
 				// buy_type is used as the item-table row whose column 3 gives the currency icon's
 				// sprite name.
 				go.transform.Find("Sprite_금액백판").Find("Sprite_아이콘").GetComponent<UISprite>().spriteName = STM.I.Table_Text( "item", 3, buy_type );
-				go.transform.Find("Sprite_금액백판").Find("Label_금액").GetComponent<UILabel>().text = buy_gold.ToString();
+				go.transform.Find("Sprite_금액백판").Find("Label_금액").GetComponent<UILabel>().text = buy_price.ToString();
 
 				// Registering the row lets ShopDetail and CallBack find its price JSON, and lets
 				// the next rebuild destroy it.
@@ -398,21 +398,21 @@ public class ScriptPopupShop : MonoBehaviour, MonoBehaviour_Event
 
 				// 화폐 파싱 < 료금우선 보석->금->하트 >
 				int buy_type = 0;
-                int buy_count = 0;
+                int buy_price = 0;
 
 				if ((int)DIC_JSON_PAKAGE_DB[pk]["buy_gem"] > 0)
 				{
-                    buy_count = (int)DIC_JSON_PAKAGE_DB[pk]["buy_gem"];
+                    buy_price = (int)DIC_JSON_PAKAGE_DB[pk]["buy_gem"];
 					buy_type = 1;
 				}
 				else if ((int)DIC_JSON_PAKAGE_DB[pk]["buy_gold"] > 0)
 				{
-                    buy_count = (int)DIC_JSON_PAKAGE_DB[pk]["buy_gold"];
+                    buy_price = (int)DIC_JSON_PAKAGE_DB[pk]["buy_gold"];
 					buy_type = 0;
 				}
 				else if ((int)DIC_JSON_PAKAGE_DB[pk]["buy_heart"] > 0)
 				{
-                    buy_count = (int)DIC_JSON_PAKAGE_DB[pk]["buy_heart"];
+                    buy_price = (int)DIC_JSON_PAKAGE_DB[pk]["buy_heart"];
 					buy_type = 2;
 				}
 				else
@@ -420,7 +420,7 @@ public class ScriptPopupShop : MonoBehaviour, MonoBehaviour_Event
 					continue;
 				}
 
-				GameObject go = GameObject.Instantiate(m_shop_2_row_item) as GameObject;
+				GameObject go = GameObject.Instantiate(m_shop_2_row_item);
 				go.transform.parent = m_shop_2_item_table.transform;
 				go.transform.localScale = m_shop_2_item_table.transform.localScale;
 
@@ -436,7 +436,7 @@ public class ScriptPopupShop : MonoBehaviour, MonoBehaviour_Event
 
                 go.transform.Find("Sprite_정보백판").Find("Label_상품이름").GetComponent<UILabel>().text = (string)DIC_JSON_PAKAGE_DB[pk]["name"];
 				go.transform.Find("Sprite_금액백판").Find("Sprite_아이콘").GetComponent<UISprite>().spriteName = STM.I.Table_Text("item", 3, buy_type);
-				go.transform.Find("Sprite_금액백판").Find("Label_금액").GetComponent<UILabel>().text = buy_count.ToString();
+				go.transform.Find("Sprite_금액백판").Find("Label_금액").GetComponent<UILabel>().text = buy_price.ToString();
 
 			    // The banner loads asynchronously onto the row's own UITexture. The row shows at
 			    // once, and the tables are laid out again when the image arrives.
@@ -486,7 +486,7 @@ public class ScriptPopupShop : MonoBehaviour, MonoBehaviour_Event
 		{
 			return;
 		}
-		GameObject go = GameObject.Instantiate( m_ShopDetail_Pakage ) as GameObject;
+		GameObject go = GameObject.Instantiate( m_ShopDetail_Pakage );
 		go.SetActive(true);
 		go.transform.parent = transform;
 		go.transform.localScale = transform.localScale;

@@ -150,11 +150,11 @@ public class ScriptPopupShopDetail : MonoBehaviour, MonoBehaviour_Event
             m_label_per.text = ((int)JSON_PAKAGE_DB["cost_per"]).ToString() + "%";
 
             // 화폐 파싱 < 료금우선 보석->금->하트 >
-            int buy_gold = (int)JSON_PAKAGE_DB["buy_gem"];
-            if (buy_gold <= 0) buy_gold = (int)JSON_PAKAGE_DB["buy_gold"];
-            if (buy_gold <= 0) buy_gold = (int)JSON_PAKAGE_DB["buy_heart"];
-			m_label_price_del.text = "[s]" + buy_gold * 100 / ((int)JSON_PAKAGE_DB["cost_per"]);
-			m_label_price.text = buy_gold.ToString();
+            int buy_price = (int)JSON_PAKAGE_DB["buy_gem"];
+            if (buy_price <= 0) buy_price = (int)JSON_PAKAGE_DB["buy_gold"];
+            if (buy_price <= 0) buy_price = (int)JSON_PAKAGE_DB["buy_heart"];
+			m_label_price_del.text = "[s]" + buy_price * 100 / ((int)JSON_PAKAGE_DB["cost_per"]);
+			m_label_price.text = buy_price.ToString();
 
 			// "data" is a comma list of id:count pairs. Outer commas are trimmed and empty pieces
 			// skipped, so ",101:2,205:1," yields rows for 101 and 205.
@@ -178,8 +178,8 @@ public class ScriptPopupShopDetail : MonoBehaviour, MonoBehaviour_Event
 
 				int id_key = int.Parse( parse_id );
 
-				int Design_FindRow_ItemTable = STM.I.Table_FindRow("item", 0, parse_id);	
-				if( Design_FindRow_ItemTable == -1 )
+				int item_row = STM.I.Table_FindRow("item", 0, parse_id);	
+				if( item_row == -1 )
 				{
 					Debug.LogError("Design_AttachSlot 에러 {서버와 클라간 아이템 테이블 불일치 [id:" + parse_id + "]}" );
 					continue;
@@ -187,22 +187,22 @@ public class ScriptPopupShopDetail : MonoBehaviour, MonoBehaviour_Event
 
 				// 화폐 파싱 < 료금우선 보석->금->하트 >
 				int buy_type = 0;
-				int buy_gold2 = 0;
+				int item_price = 0;
 				// Same gem, gold, heart order as the shop. A contained item with no positive price
 				// gets no row, even though it is in the package.
 				if( (int)DIC_JSON_PRICE_DB[ id_key ]["buy_gem"] > 0 )
 				{
-					buy_gold2 = (int)DIC_JSON_PRICE_DB[ id_key ][ "buy_gem" ];
+					item_price = (int)DIC_JSON_PRICE_DB[ id_key ][ "buy_gem" ];
 					buy_type = 1;
 				}
 				else if( (int)DIC_JSON_PRICE_DB[ id_key ]["buy_gold"] > 0 )
 				{
-					buy_gold2 = (int)DIC_JSON_PRICE_DB[ id_key ][ "buy_gold" ];
+					item_price = (int)DIC_JSON_PRICE_DB[ id_key ][ "buy_gold" ];
 					buy_type = 0;
 				}
 				else if( (int)DIC_JSON_PRICE_DB[ id_key ]["buy_heart"] > 0 )
 				{
-					buy_gold2 = (int)DIC_JSON_PRICE_DB[ id_key ][ "buy_heart" ];
+					item_price = (int)DIC_JSON_PRICE_DB[ id_key ][ "buy_heart" ];
 					buy_type = 2;
 				}
 				else
@@ -220,21 +220,21 @@ public class ScriptPopupShopDetail : MonoBehaviour, MonoBehaviour_Event
 
 				m_dicAttach.Add( parse_id, parse_count );
 
-				GameObject go = GameObject.Instantiate( m_row_item ) as GameObject;
+				GameObject go = GameObject.Instantiate( m_row_item );
 
-				string item_name	= STM.I.Table_Text( "item", 4, Design_FindRow_ItemTable );
-				string icon_atlas	= "NguiAtlas/" + STM.I.Table_Text( "item", 2, Design_FindRow_ItemTable );
+				string item_name	= STM.I.Table_Text( "item", 4, item_row );
+				string icon_atlas	= "NguiAtlas/" + STM.I.Table_Text( "item", 2, item_row );
 
                 // The single-buy button shows only when the item's is_buy flag is true.
                 go.transform.Find("Button_낱개구입").gameObject.SetActive( (bool)DIC_JSON_PRICE_DB[ id_key ]["is_buy"] );
 
 				go.name = "Item_" + item_name;
 				go.transform.Find("Sprite_아이콘").GetComponent<UISprite>().atlas = Resources.Load(icon_atlas,typeof(UIAtlas)) as UIAtlas;
-				go.transform.Find("Sprite_아이콘").GetComponent<UISprite>().spriteName = STM.I.Table_Text( "item", 3, Design_FindRow_ItemTable );
+				go.transform.Find("Sprite_아이콘").GetComponent<UISprite>().spriteName = STM.I.Table_Text( "item", 3, item_row );
 				
-				go.transform.Find("Sprite_정보백판").Find("Label_아이템이름").GetComponent<UILabel>().text = STM.I.Table_Text( "item", 4, Design_FindRow_ItemTable );
+				go.transform.Find("Sprite_정보백판").Find("Label_아이템이름").GetComponent<UILabel>().text = STM.I.Table_Text( "item", 4, item_row );
 				go.transform.Find("Sprite_금액백판").Find("Sprite_아이콘").GetComponent<UISprite>().spriteName = STM.I.Table_Text( "item", 3, buy_type );
-				go.transform.Find("Sprite_금액백판").Find("Label_금액").GetComponent<UILabel>().text = buy_gold2.ToString();
+				go.transform.Find("Sprite_금액백판").Find("Label_금액").GetComponent<UILabel>().text = item_price.ToString();
 				m_dic_Items.Add( go, DIC_JSON_PRICE_DB[ id_key ] );
 
 				go.transform.parent = m_item_table.transform;

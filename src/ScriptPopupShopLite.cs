@@ -270,7 +270,7 @@ public class ScriptPopupShopLite : UnityEngine.MonoBehaviour, MonoBehaviour_Even
 								}
 
 								// 필수
-								GameObject go = (GameObject)UnityEngine.Object.Instantiate (m_RowBase_event);
+								GameObject go = UnityEngine.Object.Instantiate (m_RowBase_event);
 								go.transform.parent = m_shop_0_item_table.transform;
 								go.transform.localScale = m_shop_0_item_table.transform.localScale;
 								go.name = "Item_" + kv.Key;
@@ -323,8 +323,8 @@ public class ScriptPopupShopLite : UnityEngine.MonoBehaviour, MonoBehaviour_Even
 			return;
 		}
 
-		MolPayStoreManager storeManger = G.Store.GetMolPayStore();
-		storeManger.BuyMolPinPay(100f, "Star", (molPayResult) =>
+		MolPayStoreManager storeManager = G.Store.GetMolPayStore();
+		storeManager.BuyMolPinPay(100f, "Star", (molPayResult) =>
 		{
 			if (molPayResult.IsSuccess)
 			{ // NOTE : 성공 리턴값 체크
@@ -425,13 +425,13 @@ public class ScriptPopupShopLite : UnityEngine.MonoBehaviour, MonoBehaviour_Even
 				}
 
 				// 로드
-				GameObject m_ShopDetail = (GameObject)UnityEngine.Object.Instantiate(this.m_ShopDetail_Pakage);
-				m_ShopDetail.SetActive(true);
-				m_ShopDetail.transform.parent = this.transform;
-				m_ShopDetail.transform.localScale = this.transform.localScale;
+				GameObject _detail = UnityEngine.Object.Instantiate(this.m_ShopDetail_Pakage);
+				_detail.SetActive(true);
+				_detail.transform.parent = this.transform;
+				_detail.transform.localScale = this.transform.localScale;
 
 				// 스크립트 연결
-				m_ShopDetail.GetComponent<ScriptPopupShopDetail>().InvenDetail_Init(
+				_detail.GetComponent<ScriptPopupShopDetail>().InvenDetail_Init(
 						this.gameObject,
 						m_dic_Package[_obj],
 						Net_ST.I.DIC_JSON_PRICE_DB

@@ -91,7 +91,7 @@ public class WidgetBanner : MonoBehaviour, MonoBehaviour_Event
 			// names, it is reused instead of cloned.
 			if (m_dicRow.ContainsKey(_name) == false)
 			{
-				GameObject obj = (GameObject)GameObject.Instantiate(m_item_rowObj); obj.name = _name;
+				GameObject obj = GameObject.Instantiate(m_item_rowObj); obj.name = _name;
 				
 				obj.transform.parent = m_item_table.transform;
 				obj.transform.localScale = m_item_table.transform.localScale;

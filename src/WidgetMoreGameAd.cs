@@ -330,7 +330,7 @@ public class WidgetMoreGameAd : MonoBehaviour, MonoBehaviour_Event
 			
 			if (m_dicRow.ContainsKey(_name) == false)
 			{
-				GameObject obj = (GameObject)GameObject.Instantiate(m_item_rowObj); 
+				GameObject obj = GameObject.Instantiate(m_item_rowObj); 
 				obj.name = _name;
 				
 				obj.transform.parent = m_item_table.transform;
