@@ -1,5 +1,5 @@
 // The popup prefabs: each holds just the objects and components its script looks up or binds, named
-// as the script finds them, with the popup convention of DESIGN.md (see B.Popup).
+// as the script finds them, each popup built the way B.Popup lays out.
 using System.Collections.Generic;
 using UnityEngine;
 using static B;

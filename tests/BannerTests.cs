@@ -1,4 +1,4 @@
-// Event banners, other games and the exit popup (issue 10): big banner, other-games popup (OTHERS at
+// Event banners, other games and the exit popup: big banner, other-games popup (OTHERS at
 // start-up, EXIT on back) and its visit reward, the test scene's small banners and more-games strip, eye-catch.
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Ranking and nickname (issue 8): the weekly ranking popup and its reward list in both lobbies, and
+// Ranking and nickname: the weekly ranking popup and its reward list in both lobbies, and
 // the nickname a lobby asks for before it shows the ranking.
 using System.Linq;
 using UnityEngine;
