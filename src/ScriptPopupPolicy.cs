@@ -108,12 +108,12 @@ public class ScriptPopupPolicy : MonoBehaviour, MonoBehaviour_Event
 
 	public void CALL_TERMS_OF_USE()
 	{
-		Application.OpenURL((!(Net_ST.I.m_LANG == "ko")) ? G.BuildSettings.LinkUrl_EN_TERMS_OF_USE : G.BuildSettings.LinkUrl_KO_TERMS_OF_USE);
+		Application.OpenURL((Net_ST.I.m_LANG != "ko") ? G.BuildSettings.LinkUrl_EN_TERMS_OF_USE : G.BuildSettings.LinkUrl_KO_TERMS_OF_USE);
 	}
 
 	public void CALL_PRIVACY()
 	{
-		Application.OpenURL((!(Net_ST.I.m_LANG == "ko")) ? G.BuildSettings.LinkUrl_EN_PRIVACY : G.BuildSettings.LinkUrl_KO_PRIVACY);
+		Application.OpenURL((Net_ST.I.m_LANG != "ko") ? G.BuildSettings.LinkUrl_EN_PRIVACY : G.BuildSettings.LinkUrl_KO_PRIVACY);
 	}
 
 	private void Close()
